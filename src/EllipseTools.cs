@@ -1,0 +1,32 @@
+using System;
+using System.Collections.Generic;
+using ZwSoft.ZwCAD.Geometry;
+using ZwSoft.ZwCAD.DatabaseServices;
+
+namespace ZW.NET
+{
+    public static class EllipseTools
+    {
+        public static Ellipse AddEllipse(string layer, Point3d center, double length, double width)
+        {
+            Vector3d normal = Vector3d.ZAxis;
+            // The major axis always lies along X with half the absolute length, so a length of 10
+            // gives a vector (5,0,0).
+            Vector3d majorAxis = new Vector3d(Math.Abs(length / 2), 0, 0);
+            // With a length of 10 and a width of 4 the ratio is 0.4. A length of zero divides by
+            // zero, and if the width is bigger than the length the ratio goes above 1.
+            double radiusRatio = Math.Abs(width / length);
+            Ellipse ellipse = new Ellipse(
+              center, normal, majorAxis, radiusRatio, 0, 2 * Math.PI);
+            return ellipse;
+
+        }
+
+        public static void AddEllipse(this List<Entity> ents, string layer, Point3d center, double length, double width)
+        {
+            ents.Add(AddEllipse(layer, center, length, width));
+        }
+
+
+    }
+}

@@ -1,0 +1,58 @@
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+
+namespace ZW.NET
+{
+    /// <summary>
+    /// AppPath工具集
+    /// </summary>
+    public static class PathTools
+    {
+        /// <summary>
+        /// 应用程序路径/加载路径
+        /// </summary>
+        public static string AppPath { get; set; }
+        /// <summary>
+        /// 应用程序文件名
+        /// </summary>
+        public static string AppName { get; set; }
+
+        /// <summary>
+        /// 获取当前DLL文件的全路径, 设置至全局变量AppPath
+        /// </summary>
+        public static void SetAppPath()
+        {
+            // Uses the module of the executing assembly, so the folder is where this plug-in DLL
+            // was loaded from, not the host program's folder.
+            string path = GetCurrentPath();
+            // Guarantees AppPath ends with a backslash, so callers can append a file name
+            // directly; a root like "C:\" already has one and is left unchanged.
+            if (StringTools.Right(path, 1) != @"\")
+            {
+                path += @"\";
+            }
+            AppPath = path;
+            AppName = GetAppName();
+        }
+
+        /// <summary>
+        /// 获取应用路径
+        /// </summary>
+        /// <returns>结果路径</returns>
+        public static string GetCurrentPath()
+        {
+            return Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
+        }
+
+        /// <summary>
+        /// 获取应用名
+        /// </summary>
+        /// <returns>应用名</returns>
+        public static string GetAppName()
+        {
+            // Module name includes the extension, e.g. "ConvertorNet.dll", not a full path.
+            return Assembly.GetExecutingAssembly().GetModules()[0].Name;
+        }
+    }
+}
