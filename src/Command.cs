@@ -713,6 +713,125 @@ namespace ZW.NET
             }
         }
 
+        //批量修正DXF文件中的样条曲线，以多段线代替并另存R12格式
+        [CommandMethod("DXF", CommandFlags.Session)]
+        public void DXF_Command()
+        {
+            string Title = "样条曲线修正";
+            Document doc = Application.DocumentManager.MdiActiveDocument;
+            Database db = doc.Database;
+            using (doc.LockDocument())
+            {
+                FolderBrowserDialog FBD = new FolderBrowserDialog();
+                if (FBD.ShowDialog() != DialogResult.OK) return;
+                int Max = 2000;
+                List<string> FilePaths = FileTools.GetFiles(FBD.SelectedPath, Max);
+                if (FilePaths.Count > Max)
+                {
+                    Application.ShowAlertDialog("文件个数超过" + Max.ToString() + "个,请重新选择");
+                    return;
+                }
+
+                List<string> newpaths = new List<string>();
+                for (int i = 0; i < FilePaths.Count; i++)
+                {
+                    if (StringTools.Right(FilePaths[i], 4).ToUpper() == ".DXF")
+                    {
+                        newpaths.Add(FilePaths[i]);
+                    }
+                }
+                FilePaths.Clear();
+                FilePaths = newpaths;
+                if (FilePaths.Count() == 0)
+                {
+                    MessageBox.Show("未找到DXF文件", Title);
+                    return;
+                }
+                if (FilePaths.Count() > 1000)
+                {
+                    MessageBox.Show("DXF文件个数超过" + "1000" + ",请重新选择", Title);
+                    return;
+                }
+                if (MessageBox.Show("已选择 " + FilePaths.Count + " 个DXF文件,开始修正?", Title, MessageBoxButtons.YesNo,
+                        MessageBoxIcon.Question) !=
+                    DialogResult.Yes) return;
+
+                for (int i = 0; i < FilePaths.Count; i++)
+                {
+                    Document newdoc = Application.DocumentManager.Open(FilePaths[i], false);
+                    Database newdb = newdoc.Database;
+                    bool ok = false;
+                    using (newdoc.LockDocument())
+                    {
+                        using (Transaction acTrans = newdb.TransactionManager.StartTransaction())
+                        {
+                            List<Entity> plines = new List<Entity>();
+                            BlockTableRecord acBlkTblRec =
+                                acTrans.GetObject(newdb.CurrentSpaceId, OpenMode.ForRead) as BlockTableRecord;
+                            foreach (ObjectId objid in acBlkTblRec)
+                            {
+                                Entity acEnt = acTrans.GetObject(objid, OpenMode.ForRead) as Entity;
+                                if (acEnt.GetType() == typeof(Spline))
+                                {
+                                    // The curve is P(u) = Σ N(i,k,u)·w(i)·P(i) / Σ N(i,k,u)·w(i) over the
+                                    // knot range from knots[k] to knots[n], n control points. A spline
+                                    // without weights has every weight 1.
+                                    NurbsData nurbs = (acEnt as Spline).NurbsData;
+                                    int k = nurbs.Degree;
+                                    double[] knots = nurbs.GetKnots().ToArray();
+                                    Point3dCollection cps = nurbs.GetControlPoints();
+                                    DoubleCollection weights = nurbs.GetWeights();
+                                    double u0 = knots[k];
+                                    double u1 = knots[cps.Count];
+                                    int count = cps.Count * 10;
+                                    Polyline pline = new Polyline();
+                                    for (int j = 0; j <= count; j++)
+                                    {
+                                        // NurbsBase takes half-open spans, so the end point is taken
+                                        // just before the last knot.
+                                        double u = j < count ? u0 + (u1 - u0) * j / count : u1 - (u1 - u0) * 1e-9;
+                                        double x = 0, y = 0, w = 0;
+                                        for (int n = 0; n < cps.Count; n++)
+                                        {
+                                            double b = MathTools.NurbsBase(n, k, u, knots) * (weights.Count > n ? weights[n] : 1);
+                                            x += b * cps[n].X;
+                                            y += b * cps[n].Y;
+                                            w += b;
+                                        }
+                                        pline.AddVertexAt(j, new Point2d(x / w, y / w), 0, 0, 0);
+                                    }
+                                    pline.Layer = acEnt.Layer;
+                                    plines.Add(pline);
+                                    acEnt.UpgradeOpen();
+                                    acEnt.Erase();
+                                    acEnt.DowngradeOpen();
+                                    ok = true;
+                                }
+                            }
+
+                            BlockTools.AddToModelSpace(newdb, plines);
+                            acTrans.Commit();
+                        }
+                    }
+
+                    // Only files in which a spline was replaced are rewritten as R12. The others
+                    // are closed unchanged.
+                    if (ok)
+                    {
+                        IZcadDocument doc1 = newdoc.ZcadDocument as ZcadDocument;
+                        doc1.SaveAs(FilePaths[i], ZcSaveAsType.zcR12_dxf, Type.Missing);
+                        doc1.Close(Type.Missing, Type.Missing);
+                    }
+                    else
+                    {
+                        newdoc.CloseAndDiscard();
+                        newdoc.Dispose();
+                    }
+                }
+                MessageBox.Show("转换完成");
+            }
+        }
+
         //标注阶梯
         [CommandMethod("DYJ")]
         public void DYJ_Command()
@@ -912,7 +1031,7 @@ namespace ZW.NET
             string username = Environment.UserName.ToUpper();
             if (username != "USER0001" && username != "USER0002" && username != "USER0003") return;
             string Title = "FTP上传";
-            string ftphost = "ftp://203.0.113.78:21"; //FTP地址
+            string ftphost = PathTools.GetServer("FTP", "ftp://203.0.113.78:21"); //FTP地址
             string path1 = "";
             string ftpUser = "<FTP_USER>";
             string pPassword = "<FTP_PASSWORD>";
@@ -1051,7 +1170,7 @@ namespace ZW.NET
                     double length = 0;
                     int neikong = 0;
                     var filename = FBD.FileNames[i];
-                    db.DxfIn(tempDXF, filename);
+                    db.DxfIn(filename, tempDXF);
                     var test = (BlockTableRecord) trans.GetObject(db.CurrentSpaceId, OpenMode.ForRead, false);
                     var ext = new Extents3d();
                     ext.AddBlockExtents(test);

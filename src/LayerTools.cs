@@ -465,6 +465,28 @@ namespace ZW.NET
             return layerId;
         }
 
+        //获取数据库中已有的线型
+        public static ObjectId GetLineType(this Database db, string lineTypeName)
+        {
+            // The name is compared without regard to case, as linetype names are. ObjectId.Null
+            // is returned when the linetype is not loaded.
+            ObjectId lineTypeId = ObjectId.Null;
+            LinetypeTable lt = db.LinetypeTableId.GetObject(OpenMode.ForRead) as LinetypeTable;
+            foreach (ObjectId id in lt)
+            {
+                if (!id.IsErased)
+                {
+                    LinetypeTableRecord ltr = id.GetObject(OpenMode.ForRead) as LinetypeTableRecord;
+                    if (ltr.Name.ToUpper() == lineTypeName.ToUpper())
+                    {
+                        lineTypeId = id;
+                        break;
+                    }
+                }
+            }
+            return lineTypeId;
+        }
+
         //获取数据库中已有的图层
         public static ObjectId GetLayer(this Database db, string layerName)
         {

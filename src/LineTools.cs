@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ZW.NET;
-using ZW.NET.Alg;
 using ZwSoft.ZwCAD.DatabaseServices;
 using ZwSoft.ZwCAD.Geometry;
 

@@ -223,7 +223,7 @@ namespace ZW.NET
                                     fs.Close();
                                     PdfReader reader = new PdfReader(mData);
                                     PdfDictionary pdfDict = reader.GetPageN(1);
-                                    Rectangle pageSize = reader.GetPageSize(pdfDict);
+                                    Rectangle pageSize = PdfReader.GetPageSize(pdfDict);
                                     // The page size must be set before NewPage. Otherwise the new
                                     // page keeps the previous sheet's size, and mixed A3/A4 pages
                                     // would be cropped or padded.
@@ -467,7 +467,7 @@ namespace ZW.NET
                                     fs.Close();
                                     PdfReader reader = new PdfReader(mData);
                                     PdfDictionary pdfDict = reader.GetPageN(1);
-                                    Rectangle pageSize = reader.GetPageSize(pdfDict);
+                                    Rectangle pageSize = PdfReader.GetPageSize(pdfDict);
                                     document.SetPageSize(pageSize);
                                     document.NewPage();
                                     PdfImportedPage npage = writer.GetImportedPage(reader, 1);
@@ -684,7 +684,7 @@ namespace ZW.NET
                                             fs.Close();
                                             PdfReader reader = new PdfReader(mData);
                                             PdfDictionary pdfDict = reader.GetPageN(1);
-                                            Rectangle pageSize = reader.GetPageSize(pdfDict);
+                                            Rectangle pageSize = PdfReader.GetPageSize(pdfDict);
                                             document.SetPageSize(pageSize);
                                             document.NewPage();
                                             PdfImportedPage npage = writer.GetImportedPage(reader, 1);

@@ -37,6 +37,19 @@ namespace ZW.NET
         }
 
         /// <summary>
+        /// 读取ZW.NET.ini中[SERVER]的设置，缺少时用原值
+        /// </summary>
+        /// <param name="key">SHARE 共享目录, CODESERVER 编码库IP, FTP 地址</param>
+        /// <param name="defaultValue">原值</param>
+        public static string GetServer(string key, string defaultValue)
+        {
+            // The extension form reads the file given, so INITools.IniFileName, which other
+            // callers point at their own files, is left as it is.
+            string value = INITools.GetValueOfKey(AppPath + "ZW.NET.ini", "SERVER", key);
+            return value == "" ? defaultValue : value;
+        }
+
+        /// <summary>
         /// 获取应用路径
         /// </summary>
         /// <returns>结果路径</returns>

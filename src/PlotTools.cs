@@ -667,5 +667,24 @@ namespace ZW.NET
             }
             return symbol;
         }
+
+        /// <summary>
+        /// 块内图元及其到当前空间的变换
+        /// </summary>
+        public struct Entity_Item
+        {
+            public Entity Entity;
+            public Matrix3d Matrix3d;
+        }
+
+        /// <summary>
+        /// 边框候选线段，横线从左到右，竖线从下到上
+        /// </summary>
+        public struct Line_Item
+        {
+            public Point3d StartPoint;
+            public Point3d EndPoint;
+            public double Length;
+        }
     }
 }

@@ -21,10 +21,10 @@ namespace ZW.NET
             PathTools.SetAppPath();
             try
             {
-                FileTools.UpdateFile(@"\\192.168.0.7\sap应用\ZW.NET\环境配置\Styles\GB\drwTBlock\编码标题栏.dwg", @"C:\Users\Public\Documents\ZWSoft\ZWCADM\2020\zh-CN\styles\GB\drwTBlock\编码标题栏.dwg", FileAttributes.ReadOnly);
-                FileTools.UpdateFile(@"\\192.168.0.7\sap应用\ZW.NET\环境配置\Template\zwcadiso.dwt", Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\ZWSOFT\ZWCADM\2020\zh-CN\Template\zwcadiso.dwt", FileAttributes.ReadOnly);
-                FileTools.UpdateFile(@"\\192.168.0.7\sap应用\ZW.NET\环境配置\Styles\GB\Environment.xml", @"C:\Users\Public\Documents\ZWSoft\ZWCADM\2020\zh-CN\styles\GB\Environment.xml", FileAttributes.ReadOnly);//环境变量
-                FileTools.UpdateFile(@"\\192.168.0.7\sap应用\ZW.NET\环境配置\Styles\GB\dimStyle\gb_dim.xml", @"C:\Users\Public\Documents\ZWSoft\ZWCADM\2020\zh-CN\styles\GB\dimStyle\gb_dim.xml", FileAttributes.ReadOnly);//标注样式
+                FileTools.UpdateFile(PathTools.GetServer("SHARE", @"\\192.168.0.7\") + @"sap应用\ZW.NET\环境配置\Styles\GB\drwTBlock\编码标题栏.dwg", @"C:\Users\Public\Documents\ZWSoft\ZWCADM\2020\zh-CN\styles\GB\drwTBlock\编码标题栏.dwg", FileAttributes.ReadOnly);
+                FileTools.UpdateFile(PathTools.GetServer("SHARE", @"\\192.168.0.7\") + @"sap应用\ZW.NET\环境配置\Template\zwcadiso.dwt", Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\ZWSOFT\ZWCADM\2020\zh-CN\Template\zwcadiso.dwt", FileAttributes.ReadOnly);
+                FileTools.UpdateFile(PathTools.GetServer("SHARE", @"\\192.168.0.7\") + @"sap应用\ZW.NET\环境配置\Styles\GB\Environment.xml", @"C:\Users\Public\Documents\ZWSoft\ZWCADM\2020\zh-CN\styles\GB\Environment.xml", FileAttributes.ReadOnly);//环境变量
+                FileTools.UpdateFile(PathTools.GetServer("SHARE", @"\\192.168.0.7\") + @"sap应用\ZW.NET\环境配置\Styles\GB\dimStyle\gb_dim.xml", @"C:\Users\Public\Documents\ZWSoft\ZWCADM\2020\zh-CN\styles\GB\dimStyle\gb_dim.xml", FileAttributes.ReadOnly);//标注样式
             }
             catch (Exception ex)
             {
@@ -60,19 +60,19 @@ namespace ZW.NET
             {
                 List<CopyFile> cfs = new List<CopyFile>();
                 CopyFile cf = new CopyFile();
-                cf.SourceFileName = @"\\192.168.0.7\sap应用\ZW.NET\Resource\ZW.NET.dll";
+                cf.SourceFileName = PathTools.GetServer("SHARE", @"\\192.168.0.7\") + @"sap应用\ZW.NET\Resource\ZW.NET.dll";
                 cf.DestFileName = PathTools.AppPath + @"\ZW.NET.dll";
                 cfs.Add(cf);
-                cf.SourceFileName = @"\\192.168.0.7\sap应用\ZW.NET\Resource\ExcelApi.dll";
+                cf.SourceFileName = PathTools.GetServer("SHARE", @"\\192.168.0.7\") + @"sap应用\ZW.NET\Resource\ExcelApi.dll";
                 cf.DestFileName = PathTools.AppPath + @"\ExcelApi.dll";
                 cfs.Add(cf);
-                cf.SourceFileName = @"\\192.168.0.7\sap应用\ZW.NET\Resource\NetOffice.dll";
+                cf.SourceFileName = PathTools.GetServer("SHARE", @"\\192.168.0.7\") + @"sap应用\ZW.NET\Resource\NetOffice.dll";
                 cf.DestFileName = PathTools.AppPath + @"\NetOffice.dll";
                 cfs.Add(cf);
-                cf.SourceFileName = @"\\192.168.0.7\sap应用\ZW.NET\Resource\OfficeApi.dll";
+                cf.SourceFileName = PathTools.GetServer("SHARE", @"\\192.168.0.7\") + @"sap应用\ZW.NET\Resource\OfficeApi.dll";
                 cf.DestFileName = PathTools.AppPath + @"\OfficeApi.dll";
                 cfs.Add(cf);
-                cf.SourceFileName = @"\\192.168.0.7\sap应用\ZW.NET\Resource\itextsharp.dll";
+                cf.SourceFileName = PathTools.GetServer("SHARE", @"\\192.168.0.7\") + @"sap应用\ZW.NET\Resource\itextsharp.dll";
                 cf.DestFileName = PathTools.AppPath + @"\itextsharp.dll";
                 cfs.Add(cf);
 
@@ -184,6 +184,15 @@ namespace ZW.NET
                 palSet.Dock = DockSides.Left;
                 palSet.Visible = true;
             }
+        }
+
+        /// <summary>
+        /// 更新文件的源和目标
+        /// </summary>
+        public struct CopyFile
+        {
+            public string SourceFileName;
+            public string DestFileName;
         }
     }
 }

@@ -48,8 +48,8 @@ namespace ZW.NET
 		private TabPage tabPageZD;
 		private Button buttonZD_OK;
 
-		public string WeightPath = @"\\192.168.0.7\sap应用\自动绘图\BOM\Weight.dat";   //重量表路径
-		public string MaterialPath = @"\\192.168.0.7\sap应用\自动绘图\BOM\Material.dat";   //物料表路径
+		public string WeightPath = PathTools.GetServer("SHARE", @"\\192.168.0.7\") + @"sap应用\自动绘图\BOM\Weight.dat";   //重量表路径
+		public string MaterialPath = PathTools.GetServer("SHARE", @"\\192.168.0.7\") + @"sap应用\自动绘图\BOM\Material.dat";   //物料表路径
 		public struct Profile_Item   //型钢重量结构
     {
 			public string Code;

@@ -184,7 +184,7 @@ namespace ZW.NET
         public static List<string> SendMsg(List<string> sendMsg)
         {
             List<string> msgFromServer = new List<string>();
-            string serverIP = "192.168.0.123";
+            string serverIP = PathTools.GetServer("CODESERVER", "192.168.0.123");
             //创建Socket.  
             Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             socket.NoDelay = true;

@@ -156,7 +156,7 @@ namespace ZW.NET
             int i = 0;
             for (int n = 0; n < fileName.Length; n++)
             {
-                if (fileName.Substring(n, 1) == @"\")
+                if (fileName.Substring(n, 1) == @"\" || fileName.Substring(n, 1) == "/")
                 {
                     i = n + 1;
                 }
@@ -192,7 +192,7 @@ namespace ZW.NET
             int i = 0;
             for (int n = 0; n < fileName.Length; n++)
             {
-                if (fileName.Substring(n, 1) == @"\")
+                if (fileName.Substring(n, 1) == @"\" || fileName.Substring(n, 1) == "/")
                 {
                     i = n + 1;
                 }
@@ -244,7 +244,7 @@ namespace ZW.NET
             int i = 0;
             for (int n = 0; n < fileName.Length; n++)
             {
-                if (fileName.Substring(n, 1) == @"\")
+                if (fileName.Substring(n, 1) == @"\" || fileName.Substring(n, 1) == "/")
                 {
                     i = n + 1;
                 }

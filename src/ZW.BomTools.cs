@@ -39,7 +39,7 @@ namespace ZW.NET
         /// </summary>
         public static void ShowBomSheet(List<BomItem> bomItems)
         {
-            string dir = "\\\\192.168.0.7\\sap编码数据\\";
+            string dir = PathTools.GetServer("SHARE", "\\\\192.168.0.7\\") + "sap编码数据\\";
             string dirPZ = dir + "配置\\";
 
             // Refreshes the local copies of the shared lists. SAP11.ini is read later for names
@@ -102,7 +102,7 @@ namespace ZW.NET
 
             #region 匹配物资编码
 
-            List<DataTools.Material_Item> ListMaterial = DataTools.LoadMaterial("\\\\192.168.0.7\\sap应用\\自动绘图\\BOM\\Material.dat");
+            List<DataTools.Material_Item> ListMaterial = DataTools.LoadMaterial(PathTools.GetServer("SHARE", "\\\\192.168.0.7\\") + "sap应用\\自动绘图\\BOM\\Material.dat");
 
             for (int i = 0; i < (int)bomArray.GetLength(0); i++)
             {

@@ -392,6 +392,14 @@ namespace ZW.NET
             public string Material;
         }
 
+        public struct Code_Item
+        {
+            public string Code;
+            public string Description;
+            public string Valid;
+            public string Message;
+        }
+
         #endregion
     }
 }
