@@ -53,5 +53,95 @@ namespace ZW.NET.Tests
             Assert.Contains(fillets, a => a.Center.DistanceTo(new Point3d(3, 3, 0)) < 1e-6);
             Assert.Single(ents.OfType<Circle>());
         }
+    
+        // Job 6: CENTER lines go to layer 0, CONTINUOUS, colour 1; a file without them is left
+        // as it was.
+        [Fact]
+        public void CreFixesCenterLines()
+        {
+            string dir = Cad.TempDir();
+            Line center = new Line(new Point3d(0, 0, 0), new Point3d(50, 0, 0)) { Layer = "AXIS", Linetype = "CENTER", ColorIndex = 5 };
+            Line outline = new Line(new Point3d(0, 10, 0), new Point3d(50, 10, 0)) { Layer = "AXIS", ColorIndex = 5 };
+            SaveDrawing(dir + "a.dxf", center, outline);
+            string plain = File.ReadAllText(SaveDrawing(dir + "b.dxf", (Line)outline.Clone()));
+            using (Dialogs d = new Dialogs(dir, DialogResult.Yes))
+                Cad.Run("CRE");
+            List<Line> lines = ReadDrawing(dir + "a.dxf").OfType<Line>().OrderBy(l => l.StartPoint.Y).ToList();
+            Assert.Equal(new[] { "0", "CONTINUOUS", "1" }, new[] { lines[0].Layer, lines[0].Linetype, lines[0].ColorIndex.ToString() });
+            Assert.Equal(new[] { "AXIS", "5" }, new[] { lines[1].Layer, lines[1].ColorIndex.ToString() });
+            Assert.Contains("AC1009", File.ReadAllText(dir + "a.dxf"));
+            Assert.Equal(plain, File.ReadAllText(dir + "b.dxf"));
+        }
+
+        // Job 7 (the palette's 样条曲线修正): a spline becomes a polyline through its points on the
+        // same layer, from its start to its end; a file without splines is left as it was.
+        [Fact]
+        public void DxfReplacesSplines()
+        {
+            string dir = Cad.TempDir();
+            Point3dCollection cps = new Point3dCollection(new[] { new Point3d(0, 0, 0), new Point3d(10, 20, 0), new Point3d(30, 20, 0), new Point3d(40, 0, 0) });
+            Spline spline = new Spline(3, false, false, false, cps, new DoubleCollection(new double[] { 0, 0, 0, 0, 1, 1, 1, 1 }), null, 0, 0) { Layer = "CURVE" };
+            Line line = new Line(new Point3d(0, -5, 0), new Point3d(40, -5, 0));
+            SaveDrawing(dir + "a.dxf", spline, line);
+            string plain = File.ReadAllText(SaveDrawing(dir + "b.dxf", (Line)line.Clone()));
+            using (Dialogs d = new Dialogs(dir, DialogResult.Yes))
+                Cad.Run("DXF");
+            List<Entity> ents = ReadDrawing(dir + "a.dxf");
+            Assert.Empty(ents.OfType<Spline>());
+            Assert.Single(ents.OfType<Line>());
+            Polyline pline = ents.OfType<Polyline>().Single();
+            Assert.Equal("CURVE", pline.Layer);
+            List<Point3d> points = pline.Vertices();
+            Assert.True(points[0].DistanceTo(cps[0]) < 1e-6);
+            Assert.True(points[points.Count - 1].DistanceTo(cps[3]) < 1e-6);
+            // A cubic Bézier at u = 0.5: (P0 + 3P1 + 3P2 + P3) / 8 = (20, 15).
+            Assert.Contains(points, p => p.DistanceTo(new Point3d(20, 15, 0)) < 1e-6);
+            Assert.Contains("AC1009", File.ReadAllText(dir + "a.dxf"));
+            Assert.Equal(plain, File.ReadAllText(dir + "b.dxf"));
+        }
+
+        // Job 10: contour length and inner holes per file, in an Excel sheet. Overlapping lines
+        // and duplicate circles count once; a circle as wide as the part is not a hole.
+        [Fact]
+        public void LjlkListsLengthsAndHoles()
+        {
+            string dir = Cad.TempDir();
+            SaveDrawing(dir + "plate.dxf",
+                new Line(new Point3d(0, 0, 0), new Point3d(60, 0, 0)),
+                new Line(new Point3d(40, 0, 0), new Point3d(100, 0, 0)),
+                new Line(new Point3d(100, 0, 0), new Point3d(100, 50, 0)),
+                new Line(new Point3d(100, 50, 0), new Point3d(0, 50, 0)),
+                new Line(new Point3d(0, 50, 0), new Point3d(0, 0, 0)),
+                new Circle(new Point3d(20, 25, 0), Vector3d.ZAxis, 5),
+                new Circle(new Point3d(20, 25, 0), Vector3d.ZAxis, 5),
+                new Circle(new Point3d(80, 25, 0), Vector3d.ZAxis, 5));
+            SaveDrawing(dir + "disc.dxf", new Circle(new Point3d(0, 0, 0), Vector3d.ZAxis, 50));
+            string output;
+            using (Dialogs d = new Dialogs((object)new[] { dir + "plate.dxf", dir + "disc.dxf" }))
+                output = Capture(() => Cad.Run("LJLK"));
+            string[] rows = File.ReadAllLines(SheetPath(output));
+            Assert.Equal("文件路径\t文件名\t轮廓长度\t内孔数量", rows[0]);
+            Assert.Equal(dir + "\tplate.dxf\t362.83\t2", rows[1]);
+            Assert.Equal(dir + "\tdisc.dxf\t314.16\t0", rows[2]);
+        }
+
+        internal static string Capture(Action action)
+        {
+            TextWriter console = Console.Out;
+            StringWriter output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return output.ToString();
+        }
+
+        internal static string SheetPath(string output) =>
+            output.Split('\n').Last(l => l.StartsWith("Excel sheet: ")).Substring("Excel sheet: ".Length).Trim();
     }
 }

@@ -128,8 +128,12 @@ namespace ZW.NET.Tests
                     CommonDialog dialog = Cad.Field<CommonDialog>(form, "owner");
                     if (dialog is FolderBrowserDialog folder && answer is string path) folder.SelectedPath = path;
                     if (dialog is FileDialog file && !(answer is DialogResult))
+                    {
+                        // Closing the form without its own button would make Mono's dialog cancel.
                         typeof(FileDialog).GetField("fileNames", BindingFlags.NonPublic | BindingFlags.Instance)
                             .SetValue(file, answer as string[] ?? new[] { (string)answer });
+                        typeof(FileDialog).GetField("disable_form_closed_event", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(file, true);
+                    }
                     form.DialogResult = answer is DialogResult cancel ? cancel : DialogResult.OK;
                 }
                 else
