@@ -39,6 +39,10 @@ namespace ZwCadHost
                 return 1;
             }
             WinForms.Application.EnableVisualStyles();
+            // An error in an add-in's button or palette handler is printed, as CAD reports it,
+            // and the host keeps running.
+            WinForms.Application.SetUnhandledExceptionMode(WinForms.UnhandledExceptionMode.CatchException);
+            WinForms.Application.ThreadException += (s, e) => Console.WriteLine("错误: " + e.Exception.Message);
             if (args.Length > 1) Application.DocumentManager.Open(args[1], false);
             WinForms.Form main = Application.MainWindow;
             main.Show();
