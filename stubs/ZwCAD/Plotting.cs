@@ -282,7 +282,9 @@ namespace ZwSoft.ZwCAD.PlottingServices
                 g.Clear(System.Drawing.Color.White);
                 foreach (Point3d[] s in segments)
                     g.DrawLine(pen, (float)(s[0].X * px), (float)(height - s[0].Y * px), (float)(s[1].X * px), (float)(height - s[1].Y * px));
-                bitmap.Save(fileName, ImageFormat.Png);
+                // Saved through a stream, so the file name goes through Mono's path mapping.
+                using (FileStream stream = new FileStream(fileName, FileMode.Create))
+                    bitmap.Save(stream, ImageFormat.Png);
             }
         }
 
