@@ -72,13 +72,10 @@ namespace ZwCadHost
             if (busy) return;
             string line = null;
             if (posted.Count > 0) line = posted.Dequeue();
-            else if (input.TryTake(out string typed))
-            {
-                line = typed;
-                Console.WriteLine(typed);
-            }
+            else if (input.TryTake(out string typed)) line = typed;
             else if (inputEnded) Quit();
             if (line == null) return;
+            Console.WriteLine(line);
             try
             {
                 Execute(line);

@@ -79,7 +79,21 @@ namespace ZwSoft.ZwCAD.Windows
 
         public void Add(string name, Control control)
         {
+            KeepCapture(control);
             form.Controls.Add(control);
+        }
+
+        // Mono remakes a control's window when its border style changes, so a label that shows
+        // a pressed border on mouse-down would lose the button release and its click: the
+        // remade window takes the mouse capture back.
+        private static void KeepCapture(Control control)
+        {
+            control.HandleCreated += (s, e) =>
+            {
+                if (Control.MouseButtons != MouseButtons.None) control.BeginInvoke((Action)(() => control.Capture = true));
+            };
+            control.ControlAdded += (s, e) => KeepCapture(e.Control);
+            foreach (Control child in control.Controls) KeepCapture(child);
         }
 
         public Size Size { get => form.Size; set => form.Size = value; }
