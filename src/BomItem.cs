@@ -19,7 +19,7 @@ namespace ZW.NET
     }
 
     /// <summary>
-    /// A row of the code database's 21 table. CDE keeps a list of them for the check.
+    /// An item of the 21… (part) codes. CDE declares a list of them; no member is used yet.
     /// </summary>
     public class DB21_Item
     {

@@ -18,6 +18,7 @@ namespace ZW.NET
             double radiusRatio = Math.Abs(width / length);
             Ellipse ellipse = new Ellipse(
               center, normal, majorAxis, radiusRatio, 0, 2 * Math.PI);
+            ellipse.Layer = layer;
             return ellipse;
 
         }
