@@ -11,7 +11,7 @@ namespace ZW.NET.Tests
     {
         // Job 1: loading opens the palette; a group opens on its header and a command label runs
         // the command (STL here); DIMASSOC is put back to 1 after a command; XSCD shows the
-        // palette again after it was closed.
+        // palette again after it was closed; unloading saves the panels' positions.
         [Fact]
         public void PaletteGroupRunsItsCommand()
         {
@@ -36,6 +36,19 @@ namespace ZW.NET.Tests
             Assert.False(palette.Visible);
             Cad.Run("XSCD");
             Assert.True(palette.Visible);
+
+            // Unloading saves where the panels stand; a panel shown later is put back there.
+            Cad.Run("SWE");
+            Form swe = FormTools.forms.Single(f => (string)f.Tag == "SWE");
+            swe.Location = new System.Drawing.Point(210, 160);
+            Command command = new Command();
+            command.Terminate();
+            command.Initialize();
+            Assert.Equal("210", (Cad.Dir + "ZW.NET.ini").GetValueOfKey("SWE", "X"));
+            Form reopened = new Form();
+            reopened.ResetLocation("SWE");
+            Assert.Equal(new System.Drawing.Point(210, 160), reopened.Location);
+            swe.Close();
         }
     }
 }
