@@ -150,8 +150,8 @@ namespace ZW.NET
                 foreach (ObjectId objId in space)
                 {
                     BlockReference br = trans.GetObject(objId, OpenMode.ForRead) as BlockReference;
-                    if (br != null && GetTags(trans, br).Contains("序号") && GetTags(trans, br).Contains("代号")
-                        && StringTools.ToInt(objId.GetAttribute("序号").Trim()) == id)
+                    List<string> tags = br == null ? new List<string>() : GetTags(trans, br);
+                    if (tags.Contains("序号") && tags.Contains("代号") && StringTools.ToInt(objId.GetAttribute("序号").Trim()) == id)
                     {
                         rows.Add(objId);
                     }
