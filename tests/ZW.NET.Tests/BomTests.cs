@@ -27,30 +27,18 @@ namespace ZW.NET.Tests
             string weight, string code = "", string remark = "")
         {
             int.TryParse(ids, out int y);
-            Polyline box = new Polyline();
-            box.AddVertexAt(0, new Point2d(0, 0), 0, 0, 0);
-            box.AddVertexAt(1, new Point2d(200, 0), 0, 0, 0);
-            box.AddVertexAt(2, new Point2d(200, 8), 0, 0, 0);
-            box.AddVertexAt(3, new Point2d(0, 8), 0, 0, 0);
-            box.Closed = true;
+            List<Entity> box = new List<Entity>();
+            box.AddRectangle("0", new Point3d(100, 4, 0), 200, 8);
             return Cad.AddBlock(db, "明细表行", new Point3d(0, 10 * y, 0), new Dictionary<string, string>
             {
                 ["序号"] = ids, ["代号"] = symbol, ["名称"] = name, ["数量"] = num, ["材料"] = material,
                 ["单重"] = weight, ["备注"] = remark, ["物料编码"] = code,
-            }, box);
+            }, box.ToArray());
         }
 
         /// <summary>Runs BOM and returns the Excel sheet it shows, one "|"-joined line per row (columns A–K).</summary>
-        private static List<string> RunBom()
-        {
-            TextWriter console = Console.Out;
-            StringWriter output = new StringWriter();
-            Console.SetOut(output);
-            try { Cad.Run("BOM"); }
-            finally { Console.SetOut(console); }
-            string path = output.ToString().Split('\n').Single(l => l.StartsWith("Excel sheet: ")).Substring(13).Trim();
-            return File.ReadAllLines(path).Select(l => string.Join("|", l.Split('\t').Take(11))).ToList();
-        }
+        private static List<string> RunBom() =>
+            Cad.Sheet(() => Cad.Run("BOM")).Select(l => string.Join("|", l.Split('\t').Take(11))).ToList();
 
         private static List<string> Messages(string command)
         {
@@ -58,16 +46,6 @@ namespace ZW.NET.Tests
             {
                 Cad.Run(command);
                 return d.Messages;
-            }
-        }
-
-        private static string Attribute(ObjectId row, string tag)
-        {
-            using (Transaction tr = row.Database.TransactionManager.StartTransaction())
-            {
-                BlockReference br = (BlockReference)tr.GetObject(row, OpenMode.ForRead);
-                return br.AttributeCollection.Cast<ObjectId>().Select(a => (AttributeReference)tr.GetObject(a, OpenMode.ForRead))
-                    .Single(a => a.Tag == tag).TextString;
             }
         }
 
@@ -242,17 +220,17 @@ namespace ZW.NET.Tests
             Cad.Field<TextBox>(form, "textBoxBC_KD").Text = "100";
             Console.SetIn(new StringReader("100,44\n"));
             Cad.Click(Cad.Field<Button>(form, "buttonBC_OK"));
-            Assert.Equal("1.57", Attribute(picked, "单重"));
+            Assert.Equal("1.57", picked.GetAttribute("单重"));
 
             using (Dialogs d = new Dialogs())
             {
                 Cad.Click(Cad.Field<Button>(form, "buttonZD_OK"));
                 Assert.Equal(new[] { "明细表重量填写完成" }, d.Messages);
             }
-            Assert.Equal("39.25", Attribute(plate, "单重"));
-            Assert.Equal("8.9", Attribute(angle, "单重"));
-            Assert.Equal("7", Attribute(assembly, "单重"));
-            Assert.Equal("1.57", Attribute(picked, "单重"));
+            Assert.Equal("39.25", plate.GetAttribute("单重"));
+            Assert.Equal("8.9", angle.GetAttribute("单重"));
+            Assert.Equal("7", assembly.GetAttribute("单重"));
+            Assert.Equal("1.57", picked.GetAttribute("单重"));
         }
     }
 }

@@ -116,32 +116,12 @@ namespace ZW.NET.Tests
                 new Circle(new Point3d(20, 25, 0), Vector3d.ZAxis, 5),
                 new Circle(new Point3d(80, 25, 0), Vector3d.ZAxis, 5));
             SaveDrawing(dir + "disc.dxf", new Circle(new Point3d(0, 0, 0), Vector3d.ZAxis, 50));
-            string output;
+            string[] rows;
             using (Dialogs d = new Dialogs((object)new[] { dir + "plate.dxf", dir + "disc.dxf" }))
-                output = Capture(() => Cad.Run("LJLK"));
-            string[] rows = File.ReadAllLines(SheetPath(output));
+                rows = Cad.Sheet(() => Cad.Run("LJLK"));
             Assert.Equal("文件路径\t文件名\t轮廓长度\t内孔数量", rows[0]);
             Assert.Equal(dir + "\tplate.dxf\t362.83\t2", rows[1]);
             Assert.Equal(dir + "\tdisc.dxf\t314.16\t0", rows[2]);
         }
-
-        internal static string Capture(Action action)
-        {
-            TextWriter console = Console.Out;
-            StringWriter output = new StringWriter();
-            Console.SetOut(output);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            return output.ToString();
-        }
-
-        internal static string SheetPath(string output) =>
-            output.Split('\n').Last(l => l.StartsWith("Excel sheet: ")).Substring("Excel sheet: ".Length).Trim();
     }
 }

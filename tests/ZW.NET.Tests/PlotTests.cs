@@ -38,13 +38,9 @@ namespace ZW.NET.Tests
         /// <summary>A rectangle as a closed polyline.</summary>
         private static Polyline Box(double x, double y, double w, double h)
         {
-            Polyline p = new Polyline();
-            p.AddVertexAt(0, new Point2d(x, y), 0, 0, 0);
-            p.AddVertexAt(1, new Point2d(x + w, y), 0, 0, 0);
-            p.AddVertexAt(2, new Point2d(x + w, y + h), 0, 0, 0);
-            p.AddVertexAt(3, new Point2d(x, y + h), 0, 0, 0);
-            p.Closed = true;
-            return p;
+            List<Entity> box = new List<Entity>();
+            box.AddRectangle("0", new Point3d(x + w / 2, y + h / 2, 0), w, h);
+            return (Polyline)box[0];
         }
 
         private static string Text(Extents2d e) => string.Format(CultureInfo.InvariantCulture, "{0:0.##},{1:0.##} {2:0.##},{3:0.##}", e.MinPoint.X, e.MinPoint.Y, e.MaxPoint.X, e.MaxPoint.Y);

@@ -48,6 +48,24 @@ namespace ZW.NET.Tests
             ZwCadHost.Host.Execute(command);
         }
 
+        /// <summary>Runs the action and reads the sheet the Excel stand-in prints when shown.</summary>
+        public static string[] Sheet(Action action)
+        {
+            TextWriter console = Console.Out;
+            StringWriter output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            string line = output.ToString().Split('\n').Single(l => l.StartsWith("Excel sheet: "));
+            return File.ReadAllLines(line.Substring("Excel sheet: ".Length).Trim());
+        }
+
         public static ObjectId Add(Database db, Entity ent) => BlockTools.AddToModelSpace(db, ent);
 
         public static List<Entity> Entities(Database db)
