@@ -1,6 +1,7 @@
 // Stand-in for the smaller parts of ZWCAD's API: command registration (Runtime), the palette set
 // (Windows), colours (Colors) and the COM objects (ZWCAD) the add-in uses.
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using ZwSoft.ZwCAD.ApplicationServices;
@@ -54,6 +55,7 @@ namespace ZwSoft.ZwCAD.Windows
     {
         private readonly Form form;
         private DockSides dock;
+        private readonly List<Control> zeroHigh = new List<Control>();
 
         public PaletteSet(string name)
         {
@@ -80,6 +82,12 @@ namespace ZwSoft.ZwCAD.Windows
         public void Add(string name, Control control)
         {
             KeepCapture(control);
+            // Mono cannot make a window zero high: a control added at height 0 gets a window one
+            // pixel high, and a late report of that pixel can undo a later return to zero, so a
+            // collapsed group could not be opened. Once the shown palette's window events are in,
+            // such controls go back to zero in the order they were added, the lowest first with
+            // DockStyle.Top, so nothing moves them again.
+            control.ControlAdded += (s, e) => { if (e.Control.Height == 1) zeroHigh.Add(e.Control); };
             form.Controls.Add(control);
         }
 
@@ -103,8 +111,19 @@ namespace ZwSoft.ZwCAD.Windows
             get => form.Visible;
             set
             {
-                if (value) form.Show();
-                else form.Hide();
+                if (!value)
+                {
+                    form.Hide();
+                    return;
+                }
+                form.Show();
+                for (int i = 0; i < 3 && zeroHigh.Count > 0; i++)
+                {
+                    System.Windows.Forms.Application.DoEvents();
+                    System.Threading.Thread.Sleep(20);
+                }
+                foreach (Control control in zeroHigh) control.Height = 0;
+                zeroHigh.Clear();
             }
         }
 

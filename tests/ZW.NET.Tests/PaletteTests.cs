@@ -23,8 +23,7 @@ namespace ZW.NET.Tests
             UserControl3 panel = palette.Controls.OfType<UserControl3>().Single();
             Label header = panel.Controls.OfType<Label>().Single(l => l.Text.Contains("图层"));
             Panel group = panel.Controls.OfType<Panel>().Single(p => (string)p.Tag == (string)header.Tag);
-            // Mono creates a zero-high panel one pixel high, so the first click may only fold it.
-            for (int i = 0; i < 2 && group.Height != 25; i++) Cad.Click(header);
+            Cad.Click(header);
             Assert.Equal(25, group.Height);
 
             Application.SetSystemVariable("DIMASSOC", 2);
