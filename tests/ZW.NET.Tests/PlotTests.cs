@@ -189,11 +189,7 @@ namespace ZW.NET.Tests
 
         // Job 9: a drawing with a title block (图样代号 " ab-12 ") and two frames; each frame is
         // plotted to an A1 PNG and uploaded as P001.png, P002.png into img/<MD5 of "AB-12">.
-        // Environment.UserName under Mono is taken from USER when the process starts (setting
-        // USER in-process does not change it), so the whole command runs only when the tests are
-        // started as a listed user (USER=user0001 …). For any other user FTP must end at once,
-        // asking nothing and uploading nothing; the test then joins the parts behind the user
-        // check as the command chains them.
+        // FTP runs only for the users it lists; the tests are started as one (USER=user0001, README).
         [Fact]
         public void FtpUploadsEachFramePerDrawingSymbol()
         {
@@ -222,33 +218,10 @@ namespace ZW.NET.Tests
                     catch (SocketException) when (i < 100 && !server.HasExited) { System.Threading.Thread.Sleep(100); }
                 }
 
-                bool listed = new[] { "USER0001", "USER0002", "USER0003" }.Contains(Environment.UserName.ToUpper());
                 using (Dialogs d = new Dialogs(dir, DialogResult.Yes))
                 {
                     Cad.Run("FTP");
-                    Assert.Equal(listed ? new[] { "已选择 1 个DWG文件,开始上传?", "上传完成" } : new string[0], d.Messages);
-                }
-                if (!listed)
-                {
-                    Assert.False(Directory.Exists(folder));
-                    Document doc = ZWTools.LoadTemplate(dwg, true);
-                    string symbol = PlotTools.GetSymbol(doc.Database).Trim().ToUpper();
-                    List<Extents2d> frames = PlotTools.GetFrame(doc.Database);
-                    PlotEngine pe = PlotFactory.CreatePublishEngine();
-                    pe.BeginPlot(null, null);
-                    string ftp = PathTools.GetServer("FTP", "ftp://203.0.113.78:21") + "//img//" + StringTools.GetMD5(symbol);
-                    Directory.CreateDirectory(Path.GetTempPath() + "FTP\\");
-                    for (int j = 0; j < frames.Count; j++)
-                    {
-                        string png = Path.GetTempPath() + "FTP\\" + Guid.NewGuid() + ".png";
-                        PlotTools.PrintFrame(pe, "ZWCAD Virtual PNG Plotter.pc5", "A1", frames[j], PlotRotation.Degrees000, png);
-                        FtpTools.MakeDir(ftp, "<FTP_USER>", "<FTP_PASSWORD>");
-                        FtpTools.UploadFile(png, ftp + "//P00" + (j + 1) + ".png", "<FTP_USER>", "<FTP_PASSWORD>");
-                        File.Delete(png);
-                    }
-                    pe.EndPlot(null);
-                    pe.Destroy();
-                    doc.CloseAndDiscard();
+                    Assert.Equal(new[] { "已选择 1 个DWG文件,开始上传?", "上传完成" }, d.Messages);
                 }
             }
             finally
