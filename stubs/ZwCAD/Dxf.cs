@@ -287,31 +287,21 @@ namespace ZwSoft.ZwCAD.DatabaseServices
             EnsureLinetype(e.Linetype);
         }
 
-        private LayerTableRecord EnsureLayer(string name)
-        {
-            LayerTableRecord layer = (LayerTableRecord)db.layerTable.Find(name);
-            if (layer != null) return layer;
-            layer = new LayerTableRecord { Name = name, LinetypeObjectId = db.ContinuousLinetype };
-            db.layerTable.Add(layer);
-            return layer;
-        }
+        private LayerTableRecord EnsureLayer(string name) =>
+            Ensure(db.layerTable, name, () => new LayerTableRecord { Name = name, LinetypeObjectId = db.ContinuousLinetype });
 
-        private LinetypeTableRecord EnsureLinetype(string name)
-        {
-            LinetypeTableRecord lt = (LinetypeTableRecord)db.linetypeTable.Find(name);
-            if (lt != null) return lt;
-            lt = new LinetypeTableRecord { Name = name };
-            db.linetypeTable.Add(lt);
-            return lt;
-        }
+        private LinetypeTableRecord EnsureLinetype(string name) =>
+            Ensure(db.linetypeTable, name, () => new LinetypeTableRecord { Name = name });
 
-        private BlockTableRecord EnsureBlock(string name)
+        private BlockTableRecord EnsureBlock(string name) =>
+            Ensure(db.blockTable, name, () => new BlockTableRecord { Name = name });
+
+        // The table's record of that name, added by make when the table has none.
+        private static T Ensure<T>(SymbolTable table, string name, Func<T> make) where T : SymbolTableRecord
         {
-            BlockTableRecord block = (BlockTableRecord)db.blockTable.Find(name);
-            if (block != null) return block;
-            block = new BlockTableRecord { Name = name };
-            db.blockTable.Add(block);
-            return block;
+            T record = (T)table.Find(name);
+            if (record == null) table.Add(record = make());
+            return record;
         }
 
         private static double Rad(double degrees) => degrees * Math.PI / 180;
