@@ -666,17 +666,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         }
     }
 
-    public class RadialDimensionLarge : Dimension
-    {
-        public Point3d Center { get; set; }
-        public Point3d ChordPoint { get; set; }
-        public override double Measurement => Center.DistanceTo(ChordPoint);
-        internal override Point3d[] DefiningPoints
-        {
-            get => new[] { Center, ChordPoint };
-            set { Center = value[0]; ChordPoint = value[1]; }
-        }
-    }
+    public class RadialDimensionLarge : RadialDimension { }
 
     /// <summary>Arc length dimension: the arc about CenterPoint from XLine1Point to XLine2Point.</summary>
     public class ArcDimension : Dimension
