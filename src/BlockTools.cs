@@ -135,24 +135,24 @@ namespace ZW.NET {
         db.TransactionManager.AddNewlyCreatedDBObject(btr, true);
         bt.DowngradeOpen();
 
-        // The side database has no document and is read only for cloning, then disposed.
-        Database extDb = new Database(false, true);
-        extDb.ReadDwgFile(fileName, FileShare.Read, true, null);
-        ObjectIdCollection ids = new ObjectIdCollection();
-        using (Transaction ts = extDb.TransactionManager.StartTransaction()) {
-          BlockTableRecord extBtr = (BlockTableRecord)ts.GetObject(extDb.CurrentSpaceId, OpenMode.ForRead);
-          foreach (ObjectId id in extBtr) {
-            ids.Add(id);
+        // The side database has no document and is read only for cloning, then disposed, also when
+        // reading or cloning fails.
+        using (Database extDb = new Database(false, true)) {
+          extDb.ReadDwgFile(fileName, FileShare.Read, true, null);
+          ObjectIdCollection ids = new ObjectIdCollection();
+          using (Transaction ts = extDb.TransactionManager.StartTransaction()) {
+            BlockTableRecord extBtr = (BlockTableRecord)ts.GetObject(extDb.CurrentSpaceId, OpenMode.ForRead);
+            foreach (ObjectId id in extBtr) {
+              ids.Add(id);
+            }
+
+            IdMapping mapping = new IdMapping();
+            // Cloning into the new definition's id copies the source drawing's current space
+            // contents into it; records that already exist by name are kept unchanged.
+            extDb.WblockCloneObjects(ids, btrId, mapping, DuplicateRecordCloning.Ignore, false);
+            ts.Commit();
           }
-
-          IdMapping mapping = new IdMapping();
-          // Cloning into the new definition's id copies the source drawing's current space
-          // contents into it; records that already exist by name are kept unchanged.
-          extDb.WblockCloneObjects(ids, btrId, mapping, DuplicateRecordCloning.Ignore, false);
-          ts.Commit();
         }
-
-        extDb.Dispose();
       }
 
       return btrId;
@@ -275,8 +275,12 @@ namespace ZW.NET {
 
       BlockTable bt = (BlockTable)db.BlockTableId.GetObject(OpenMode.ForWrite);
       // Reading the name after Erase still works because the object stays open in the transaction.
+      // The definition goes only with its last reference; other references keep it.
       ObjectId id = bt[br.Name];
-      ((BlockTableRecord)id.GetObject(OpenMode.ForWrite)).Erase();
+      BlockTableRecord btr = (BlockTableRecord)id.GetObject(OpenMode.ForWrite);
+      if (btr.GetBlockReferenceIds(true, false).Count == 0) {
+        btr.Erase();
+      }
       bt.DowngradeOpen();
     }
   }

@@ -29,7 +29,10 @@ namespace ZW.NET {
     /// The centre is always at Z zero, whatever the Z values of the points.
     /// </summary>
     public static Circle AddCircle(string layer, Point3d point1, Point3d point2, Point3d point3) {
-      MathTools.GetCenterBy3Points(point1.X, point1.Y, point2.X, point2.Y, point3.X, point3.Y, out double x, out double y);
+      // As ArcTools.AddArc, points that give no centre give an empty circle.
+      if (!MathTools.GetCenterBy3Points(point1.X, point1.Y, point2.X, point2.Y, point3.X, point3.Y, out double x, out double y)) {
+        return new Circle();
+      }
       Point3d center = new Point3d(x, y, 0);
       double radius = PointTools.Distance2dTo(point1, center);
 

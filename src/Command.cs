@@ -32,6 +32,7 @@ namespace ZW.NET
             Database db = doc.Database;
             Editor ed = doc.Editor;
             PromptSelectionResult psr = ed.GetSelection();
+            if (psr.Status != PromptStatus.OK) return;
             List<Entity> EntityList = new List<Entity>();
 
             using (Transaction trans = db.TransactionManager.StartTransaction())
@@ -264,8 +265,9 @@ namespace ZW.NET
 
                             // Walk the contour: from the last point found, take the first unused
                             // line with an end within 0.1, and append its other end. Each line is
-                            // used at most once, and the walk stops when no line connects.
-                            bool Finding = true;
+                            // used at most once, and the walk stops when no line connects. A file
+                            // without lines, polylines, arcs or circles has no start point to walk.
+                            bool Finding = points.Count > 0;
                             while (Finding)
                             {
                                 var point = points[points.Count - 1];
@@ -297,7 +299,9 @@ namespace ZW.NET
                             var fomatPoints = new List<Point3d>();
                             var fomatPoints2 = new List<Point3d>();
                             // More than three points are needed for a closed outline. A start and
-                            // end closer than 0.1 means the walk returned to its start.
+                            // end closer than 0.1 means the walk returned to its start. A file
+                            // whose outline does not close gets no fillets and is closed unchanged,
+                            // and the batch goes on with the next file.
                             if (points.Count > 3)
                             {
                                 if (points[0].DistanceTo(points[points.Count - 1]) < 0.1)
@@ -430,11 +434,6 @@ namespace ZW.NET
                                         }
                                     }
                                 }
-                                else
-                                {
-                                    acTrans.Commit();
-                                    return;
-                                }
 
                                 if (addlines.Count > 0)
                                 {
@@ -526,7 +525,6 @@ namespace ZW.NET
                             else
                             {
                                 acTrans.Commit();
-                                return;
                             }
                         }
                     }
@@ -893,7 +891,8 @@ namespace ZW.NET
                         lineIsAvail[i] = true;
                     }
 
-                    bool Finding = true;
+                    // A drawing without lines has no start point to walk.
+                    bool Finding = points.Count > 0;
                     while (Finding)
                     {
                         var point = points[points.Count - 1];
@@ -1094,56 +1093,74 @@ namespace ZW.NET
 
                 PlotEngine pe = PlotFactory.CreatePublishEngine();
                 pe.BeginPlot(null, null);
-                for (int i = 0; i < FilePaths.Count; i++)
+                try
                 {
-                    // Each drawing is loaded, its frames are printed, and it is closed without
-                    // saving, so the source DWG files are never changed.
-                    var newdoc = ZWTools.LoadTemplate(FilePaths[i], true);
-                    Database newdb = newdoc.Database;
-                    var newed = newdoc.Editor;
-                    using (newdoc.LockDocument())
+                    for (int i = 0; i < FilePaths.Count; i++)
                     {
-                        using (Transaction trans = newdb.TransactionManager.StartTransaction())
+                        // Each drawing is loaded, its frames are printed, and it is closed without
+                        // saving, so the source DWG files are never changed, also when a frame
+                        // fails to plot or upload.
+                        var newdoc = ZWTools.LoadTemplate(FilePaths[i], true);
+                        Database newdb = newdoc.Database;
+                        var newed = newdoc.Editor;
+                        try
                         {
-                            var guid = PlotTools.GetSymbol(newdb).Trim().ToUpper();
-                            // Drawings with an empty symbol are skipped. The symbol decides the
-                            // upload folder.
-                            if (guid != "")
+                            using (newdoc.LockDocument())
                             {
-                                var frames = PlotTools.GetFrame(newdb);
-                                for (int j = 0; j < frames.Count; j++)
+                                using (Transaction trans = newdb.TransactionManager.StartTransaction())
                                 {
-                                    // A new Guid per frame keeps temporary PNGs from clashing.
-                                    // Each one is deleted right after upload.
-                                    string tempPNG = TempDir + Guid.NewGuid() + ".png";
-                                    PlotTools.PrintFrame(pe, "ZWCAD Virtual PNG Plotter.pc5", "A1", frames[j],
-                                        PlotRotation.Degrees000, tempPNG);
-                                    // The folder name is the MD5 of the upper-cased symbol, so
-                                    // every drawing with the same symbol shares a folder and
-                                    // reuploads replace earlier images.
-                                    path1 = ftphost + "//img//" + StringTools.GetMD5(guid);
-                                    FtpTools.MakeDir(path1, ftpUser,pPassword);
-                                    // Frame numbers are padded to three digits. Example: j = 0
-                                    // gives P001, and j = 11 gives P012. Beyond 999 frames the
-                                    // padding gives nothing.
-                                    path1 = ftphost + "//img//" + StringTools.GetMD5(guid) + "//P" +
-                                            StringTools.Left("000", 3 - (j + 1).ToString().Length) + (j + 1) + ".png";
-                                    FtpTools.UploadFile(tempPNG, path1, ftpUser, pPassword);
-                                    File.Delete(tempPNG);
+                                    var guid = PlotTools.GetSymbol(newdb).Trim().ToUpper();
+                                    // Drawings with an empty symbol are skipped. The symbol decides the
+                                    // upload folder.
+                                    if (guid != "")
+                                    {
+                                        var frames = PlotTools.GetFrame(newdb);
+                                        for (int j = 0; j < frames.Count; j++)
+                                        {
+                                            // A new Guid per frame keeps temporary PNGs from clashing.
+                                            // Each one is deleted right after upload, or after a failure.
+                                            string tempPNG = TempDir + Guid.NewGuid() + ".png";
+                                            try
+                                            {
+                                                PlotTools.PrintFrame(pe, "ZWCAD Virtual PNG Plotter.pc5", "A1", frames[j],
+                                                    PlotRotation.Degrees000, tempPNG);
+                                                // The folder name is the MD5 of the upper-cased symbol, so
+                                                // every drawing with the same symbol shares a folder and
+                                                // reuploads replace earlier images.
+                                                path1 = ftphost + "//img//" + StringTools.GetMD5(guid);
+                                                FtpTools.MakeDir(path1, ftpUser,pPassword);
+                                                // Frame numbers are padded to three digits. Example: j = 0
+                                                // gives P001, and j = 11 gives P012. Beyond 999 frames the
+                                                // padding gives nothing.
+                                                path1 = ftphost + "//img//" + StringTools.GetMD5(guid) + "//P" +
+                                                        StringTools.Left("000", 3 - (j + 1).ToString().Length) + (j + 1) + ".png";
+                                                FtpTools.UploadFile(tempPNG, path1, ftpUser, pPassword);
+                                            }
+                                            finally
+                                            {
+                                                File.Delete(tempPNG);
+                                            }
+                                        }
+                                    }
+
+                                    trans.Commit();
                                 }
                             }
-
-                            trans.Commit();
+                        }
+                        finally
+                        {
+                            newdoc.CloseAndDiscard();
+                            newdoc.Dispose();
                         }
                     }
-
-                    newdoc.CloseAndDiscard();
-                    newdoc.Dispose();
                 }
-                // The plot engine is opened once for the whole batch and closed only after every
-                // file is done.
-                pe.EndPlot(null);
-                pe.Destroy();
+                finally
+                {
+                    // The plot engine is opened once for the whole batch and closed after every
+                    // file is done, or when one fails, so that later plots can start.
+                    pe.EndPlot(null);
+                    pe.Destroy();
+                }
             }
             MessageBox.Show("上传完成");
         }

@@ -452,12 +452,12 @@ namespace ZW.NET
             pt2 = new Point3d(b, h / 2, 0);
             Line LineBOutside = new Line(pt1, pt2);
 
-            // Taking [0] throws when the lines miss each other; ExtendThis lets the web line be
-            // extended to meet the slope line.
-            Point3d pointA = IntersectWith(outSideOfChannel, tanLine5, Intersect.ExtendThis)[0];
+            // Taking [0] throws when the lines miss each other; ExtendArgument lets the short slope
+            // line be extended to meet the full-height web and flange-tip lines.
+            Point3d pointA = IntersectWith(outSideOfChannel, tanLine5, Intersect.ExtendArgument)[0];
             Arc arc5 = AddFillet("0", pointA, Math.PI, 4.71238898038469 - angle, r);
             ents2.Add(arc5);
-            Point3d pointA2 = IntersectWith(LineBOutside, tanLine5, Intersect.ExtendThis)[0];
+            Point3d pointA2 = IntersectWith(LineBOutside, tanLine5, Intersect.ExtendArgument)[0];
             // The flange-tip fillet uses half the root radius.
             Arc arc5_2 = AddFillet("0", pointA2, 0, Math.PI / 2 - angle, r / 2);
             ents2.Add(arc5_2);
@@ -602,7 +602,7 @@ namespace ZW.NET
                         doms = new double[] { 22, 37.29, 14, 7.5, 45, 220, 24, 39, 3, 22.5, 5.5, 20.2, 37.29 };
                         break;
                     case "M24":
-                        doms = new double[] { 24, 39.95, 15, 9, 50, 240, 26, 44, 4, 24.5, 6, 22.3, 39.55 };
+                        doms = new double[] { 24, 39.55, 15, 9, 50, 240, 26, 44, 4, 24.5, 6, 22.3, 39.55 };
                         break;
                     case "*M27":
                         doms = new double[] { 27, 45.2, 17, 9, 55, 280, 30, 50, 4, 27.5, 6.8, 24.7, 45.2 };

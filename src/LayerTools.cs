@@ -407,6 +407,7 @@ namespace ZW.NET
                 catch
                 {
                 }
+                tr.Commit();
             }
         }
 

@@ -168,13 +168,13 @@ namespace ZW.NET
             List<Line> merged = new List<Line>();
             while (lines.Count > 0)
             {
-                List<Line> shoulbMerge = new List<Line>();
+                // lines[0] of the working set starts the merge group, so each pass shrinks the set,
+                // also when lines[0] has zero length and so fails the test against itself.
+                List<Line> shoulbMerge = new List<Line> { lines[0] };
                 List<Line> shoulbExclude = new List<Line>();
-                for (int i = 0; i < lines.Count; i++)
+                for (int i = 1; i < lines.Count; i++)
                 {
-                    // Every line is tested against lines[0] of the working set. The loop ends only
-                    // because lines[0] lands in the merge group on each pass, which shrinks the
-                    // set. That relies on lines[0] testing as collinear with itself.
+                    // Every other line is tested against lines[0] of the working set.
                     Point3d l1StartPoint = lines[0].StartPoint;
                     Point3d l1EndPoint = lines[0].EndPoint;
                     Point3d l2StartPoint = lines[i].StartPoint;
@@ -243,9 +243,11 @@ namespace ZW.NET
             List<Line> merged = new List<Line>();
             while (lines.Count > 0)
             {
-                List<Line> shoulbMerge = new List<Line>();
+                // lines[0] starts the merge group, so each pass shrinks the set, also when it has
+                // zero length and so fails the tests below against itself.
+                List<Line> shoulbMerge = new List<Line> { lines[0] };
                 List<Line> shoulbExclude = new List<Line>();
-                for (int i = 0; i < lines.Count; i++)
+                for (int i = 1; i < lines.Count; i++)
                 {
                     Point3d l1StartPoint = lines[0].StartPoint;
                     Point3d l1EndPoint = lines[0].EndPoint;

@@ -167,9 +167,9 @@ namespace ZW.NET
             double l2 = Math.Pow(Math.Pow(x2 - x3, 2) + Math.Pow(y2 - y3, 2), 0.5);
             double l3 = Math.Pow(Math.Pow(x1 - x3, 2) + Math.Pow(y1 - y3, 2), 0.5);
             double l = Math.Max(Math.Max(l1, l2), l3);
-            // l3² − l1² − l2² is zero when the angle at P2 is a right angle. When that angle is
-            // acute, the square root is NaN and the test returns false.
-            if (Math.Abs(Math.Pow(Math.Pow(l3, 2) - Math.Pow(l1, 2) - Math.Pow(l2, 2), 0.5)) / l < deviation)
+            // l3² − l1² − l2² is zero when the angle at P2 is a right angle; it is positive for an
+            // obtuse angle and negative for an acute one, so its size is tested.
+            if (Math.Pow(Math.Abs(Math.Pow(l3, 2) - Math.Pow(l1, 2) - Math.Pow(l2, 2)), 0.5) / l < deviation)
             {
                 return true;
             }

@@ -208,6 +208,10 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         public IEnumerator<ObjectId> GetEnumerator() => Live.Select(e => e.ObjectId).ToList().GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
+        /// <summary>The references to this block that are not erased.</summary>
+        public ObjectIdCollection GetBlockReferenceIds(bool directOnly, bool forceValidity) =>
+            new ObjectIdCollection(db.objects.Values.OfType<BlockReference>().Where(r => !r.IsErased && r.BlockTableRecord == ObjectId).Select(r => r.ObjectId));
+
         internal override void Register(Database database)
         {
             base.Register(database);

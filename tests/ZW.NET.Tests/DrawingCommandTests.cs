@@ -21,6 +21,9 @@ namespace ZW.NET.Tests
             Database db = Cad.NewDrawing();
             Cad.Add(db, new Line(new Point3d(10, 5, 0), new Point3d(30, 5, 0)));
             Cad.Add(db, new Circle(new Point3d(20, 15, 0), Vector3d.ZAxis, 4));
+            // A cancelled selection leaves the drawing as it is.
+            Cad.Run("BLK", "", "10,5");
+            Assert.Equal(2, Cad.Entities(db).Count);
             Cad.Run("BLK", "ALL", "10,5");
             BlockReference br = Assert.IsType<BlockReference>(Assert.Single(Cad.Entities(db)));
             Assert.Equal(new Point3d(10, 5, 0), br.Position);

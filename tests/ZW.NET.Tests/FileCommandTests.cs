@@ -43,8 +43,19 @@ namespace ZW.NET.Tests
                 new Line(new Point3d(90, 60, 0), new Point3d(0, 60, 0)),
                 new Line(new Point3d(0, 60, 0), new Point3d(0, 0, 0)),
                 new Circle(new Point3d(30, 30, 0), Vector3d.ZAxis, 5));
+            // A file with an open outline and one without contour: left as they are, the batch
+            // goes on and every file is closed.
+            string open = File.ReadAllText(SaveDrawing(dir + "open.dxf", new Line(new Point3d(0, 0, 0), new Point3d(10, 0, 0)), new Line(new Point3d(10, 0, 0), new Point3d(10, 10, 0))));
+            string empty = File.ReadAllText(SaveDrawing(dir + "empty.dxf"));
+            int documents = Application.DocumentManager.Count;
             using (Dialogs d = new Dialogs(dir, DialogResult.Yes))
+            {
                 Cad.Run("BDX");
+                Assert.Equal("转换完成", d.Messages.Last());
+            }
+            Assert.Equal(documents, Application.DocumentManager.Count);
+            Assert.Equal(open, File.ReadAllText(dir + "open.dxf"));
+            Assert.Equal(empty, File.ReadAllText(dir + "empty.dxf"));
             Assert.Contains("AC1009", File.ReadAllText(dir + "plate.dxf"));
             List<Entity> ents = ReadDrawing(dir + "plate.dxf");
             List<Arc> fillets = ents.OfType<Arc>().Where(a => Math.Abs(a.Radius - 3) < 1e-6).ToList();

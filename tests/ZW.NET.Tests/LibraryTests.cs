@@ -80,6 +80,13 @@ namespace ZW.NET.Tests
                 Assert.True(Near(P(40, 50), Extents(angle).MaxPoint));
                 Assert.Contains(angle.OfType<Arc>(), a => Near(a.Center, P(10.5, 10.5)) && a.Radius == 5.5);
 
+                // Channel 100 × 48 × 5.3, root radius 8.5.
+                List<Entity> channel = BlockEntities(EntTools.Channel(100, 48, 5.3, 8.5));
+                List<Entity> channelOutline = channel.Where(e => e.Layer == "0").ToList();
+                AssertClosed(channelOutline);
+                Assert.True(Near(P(0, -50), Extents(channelOutline).MinPoint) && Near(P(48, 50), Extents(channelOutline).MaxPoint));
+                Assert.Equal(4, channelOutline.OfType<Arc>().Count());
+
                 // A fillet touches both edges of its corner: square to its radius at each end.
                 Assert.True(Near(P(3, 3), EntTools.AddFillet("0", P(0, 0), Math.PI, 1.5 * Math.PI, 3).Center));
                 Arc fillet = EntTools.AddFillet("0", P(48, -39), 0, Math.PI / 2 - Math.Atan(0.1), 4.25);
@@ -137,6 +144,10 @@ namespace ZW.NET.Tests
             Assert.Equal(new Vector3d(5, 0, 0), ellipse.MajorAxis);
             Assert.Equal(0.4, ellipse.RadiusRatio, 9);
             Assert.Equal("3", ellipse.Layer);
+            // A width bigger than the length: the major axis lies along Y.
+            Ellipse tall = EllipseTools.AddEllipse("3", P(4, 4), 4, 10);
+            Assert.Equal(new Vector3d(0, 5, 0), tall.MajorAxis);
+            Assert.Equal(0.4, tall.RadiusRatio, 9);
         }
 
         [Fact]
@@ -188,11 +199,15 @@ namespace ZW.NET.Tests
                     .Cast<ObjectId>().Select(id => (AttributeReference)id.GetObject(OpenMode.ForRead)).First();
                 Assert.True(Near(P(90, 50), qty.Position));
 
-                // Exploding leaves the line where the reference showed it; reference and definition go.
+                // Exploding leaves the line where the reference showed it; the reference goes, and
+                // the definition with its last reference.
+                ObjectId other = db.CurrentSpaceId.AddBlockReference("0", btr, P(0, 0), new Scale3d(1), 0);
                 br.Explode();
                 Line line = Cad.Entities(db).OfType<Line>().Single();
                 Assert.True(Near(P(100, 50), line.StartPoint) && Near(P(100, 70), line.EndPoint));
-                Assert.True(br.IsErased && btr.IsErased);
+                Assert.True(br.IsErased && !btr.IsErased);
+                other.Explode();
+                Assert.True(btr.IsErased);
 
                 // A DXF file becomes a definition named after the file, read only once ...
                 ObjectId flange = db.Wblock(dir + "法兰.dxf", true);
@@ -447,6 +462,9 @@ namespace ZW.NET.Tests
             Assert.False(MathTools.GetCenterBy3Points(0, 0, 1, 1, 3, 3, out x, out y));
             Assert.True(MathTools.IsCollinear(0, 0, 10, 0, 5, 0.0005, 0.001));
             Assert.False(MathTools.IsCollinear(0, 0, 10, 0, 5, 0.01, 0.001));
+            // A right angle whose rounding makes l3² − l1² − l2² slightly negative is still one:
+            // no tangent centre.
+            Assert.False(MathTools.GetTangentCenterBy3Points(1, 1, 0, 0, -1, 1, out x, out y));
             // Quadratic B-spline bases on clamped knots at an inner u: they sum to one.
             double[] knots = { 0, 0, 0, 1, 2, 3, 3, 3 };
             double[] bases = Enumerable.Range(0, 5).Select(i => MathTools.NurbsBase(i, 2, 1.5, knots)).ToArray();
@@ -479,7 +497,10 @@ namespace ZW.NET.Tests
         [Fact]
         public void ContourFilletsKeepTheirLimits()
         {
-            // DYJ: each corner of a 100 × 60 rectangle gets an R5 arc.
+            // DYJ: a drawing without lines is left as it is; each corner of a 100 × 60 rectangle
+            // gets an R5 arc.
+            Cad.NewDrawing();
+            Cad.Run("DYJ");
             Database db = Cad.NewDrawing();
             foreach (Entity e in Outline(new[] { P(0, 0), P(100, 0), P(100, 60), P(0, 60) })) Cad.Add(db, e);
             Cad.Run("DYJ");
@@ -529,6 +550,10 @@ namespace ZW.NET.Tests
                 Assert.Equal(new[] { "0,20-5,25" }, c.Merge().Select(Text));
                 Assert.False(c[2].IsErased);
                 Assert.Equal(6, Cad.Entities(db).Count);
+                // A zero-length first line stays alone; the line after it is still merged.
+                Task<List<Line>> zero = Task.Run(() => Lines(db, 50, 50, 50, 50, 60, 0, 62, 0).Merge(false));
+                Assert.True(zero.Wait(10000), "Merge does not end");
+                Assert.Equal(new[] { "50,50-50,50", "60,0-62,0" }, zero.Result.Select(Text));
 
                 // Circles within 0.1 % of the smaller diameter fold into one; others stay.
                 List<Circle> circles = new[] { P(0, 0, 10), P(0.008, 0, 10.005), P(0, 0, 20), P(30, 0, 10) }
