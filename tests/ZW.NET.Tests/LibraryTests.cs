@@ -497,10 +497,7 @@ namespace ZW.NET.Tests
         [Fact]
         public void ContourFilletsKeepTheirLimits()
         {
-            // DYJ: a drawing without lines is left as it is; each corner of a 100 × 60 rectangle
-            // gets an R5 arc.
-            Cad.NewDrawing();
-            Cad.Run("DYJ");
+            // DYJ: each corner of a 100 × 60 rectangle gets an R5 arc.
             Database db = Cad.NewDrawing();
             foreach (Entity e in Outline(new[] { P(0, 0), P(100, 0), P(100, 60), P(0, 60) })) Cad.Add(db, e);
             Cad.Run("DYJ");

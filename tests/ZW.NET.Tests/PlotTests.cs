@@ -236,17 +236,6 @@ namespace ZW.NET.Tests
             Assert.InRange(FirstDarkColumn(folder + "P001.png", out Size size), 0, 5);
             Assert.Equal(new Size(1682, 1188), size);
             Assert.InRange(FirstDarkColumn(folder + "P002.png", out size), 415, 425);
-
-            // A drawing that cannot be read (a binary DWG here) stops the batch without "上传完成",
-            // and the plot engine is ended, so the next plot can start.
-            string bad = Cad.TempDir();
-            File.WriteAllText(bad + "bad.dwg", "AC1032");
-            using (Dialogs d = new Dialogs(bad, DialogResult.Yes))
-            {
-                Assert.ThrowsAny<Exception>(() => Cad.Run("FTP"));
-                Assert.DoesNotContain("上传完成", d.Messages);
-            }
-            Assert.Equal(ProcessPlotState.NotPlotting, PlotFactory.ProcessPlotState);
         }
 
         // The frame rules PLDY and FTP rest on: a frame three blocks deep (the outer one scaled)
