@@ -82,8 +82,9 @@ namespace ZW.NET
                         //关闭网络流
                         rs.Close();
                     }
+                    //读取服务器的应答，上传失败时抛出异常
+                    (request.GetResponse() as FtpWebResponse).Close();
                 }
-                catch { }
                 finally
                 {
                     fs.Close();

@@ -6,6 +6,7 @@ using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Security.Cryptography;
@@ -223,6 +224,8 @@ namespace ZW.NET.Tests
                     Cad.Run("FTP");
                     Assert.Equal(new[] { "已选择 1 个DWG文件,开始上传?", "上传完成" }, d.Messages);
                 }
+                // An upload the server refuses (into a folder it lacks) reaches the caller.
+                Assert.Throws<WebException>(() => FtpTools.UploadFile(dwg, "ftp://127.0.0.1:" + Cad.FtpPort + "//img//none//P001.png", "<FTP_USER>", "<FTP_PASSWORD>"));
             }
             finally
             {
