@@ -107,7 +107,15 @@ namespace ZW.NET
             int recv;
             byte[] datasize = new byte[4];
 
-            recv = s.Receive(datasize, 0, 4, SocketFlags.None);
+            //长度头可能分几次到达，读满4字节
+            for (int got = 0; got < 4; got += recv)
+            {
+                recv = s.Receive(datasize, got, 4 - got, SocketFlags.None);
+                if (recv == 0)
+                {
+                    return null;
+                }
+            }
             int size = BitConverter.ToInt32(datasize, 0);
             int dataleft = size;
             byte[] data = new byte[size];

@@ -271,12 +271,16 @@ namespace ZW.NET.Tests
                         Assert.Equal(small.Length, client.SendVarData(small));
                         Assert.Equal(small.Length, BitConverter.ToInt32(ReadExactly(server, 4), 0));
                         Assert.Equal(small, ReadExactly(server, small.Length));
-                        // A large message arrives whole, then the next; a peer that closes inside
-                        // a message gives null.
+                        // A large message arrives whole, then the next, then one whose length
+                        // comes in two pieces; a peer that closes inside a message gives null.
                         byte[] big = Enumerable.Range(0, 1000000).Select(i => (byte)(i * 7)).ToArray();
-                        Task<byte[][]> received = Task.Run(() => new[] { server.RecieveVarData(), server.RecieveVarData(), server.RecieveVarData() });
+                        Task<byte[][]> received = Task.Run(() => new[] { server.RecieveVarData(), server.RecieveVarData(), server.RecieveVarData(), server.RecieveVarData() });
                         client.SendVarData(big);
                         client.SendVarData(small);
+                        client.Send(BitConverter.GetBytes(small.Length), 0, 1, SocketFlags.None);
+                        System.Threading.Thread.Sleep(300);
+                        client.Send(BitConverter.GetBytes(small.Length), 1, 3, SocketFlags.None);
+                        client.Send(small);
                         client.Send(BitConverter.GetBytes(10));
                         client.Send(new byte[3]);
                         client.Shutdown(SocketShutdown.Send);
@@ -284,7 +288,8 @@ namespace ZW.NET.Tests
                         byte[][] got = await received;
                         Assert.Equal(big, got[0]);
                         Assert.Equal(small, got[1]);
-                        Assert.Null(got[2]);
+                        Assert.Equal(small, got[2]);
+                        Assert.Null(got[3]);
                     }
                 }
             }
