@@ -193,10 +193,11 @@ namespace ZW.NET
                     {
                         string key = "";
 
-                        // The first search key keeps its case. All later keys are uppercased.
+                        // Every search key is uppercased, as LinqToIndex uppercases the keys it
+                        // looks up.
                         if (j == 1)
                         {
-                            key = fields[j].Trim();
+                            key = fields[j].Trim().ToUpper();
                         }
                         else
                         {

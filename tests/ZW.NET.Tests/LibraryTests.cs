@@ -235,10 +235,10 @@ namespace ZW.NET.Tests
             Assert.Equal("1101", materials.LinqToMaterial("钢板 δ10", "q235"));
             Assert.Empty(DataTools.LoadMaterial(dir + "none.dat"));
 
-            File.WriteAllText(dir + "index.dat", "结果\t键\nC001◆S-01◆底板◆3◆Q235◆12.5◆焊接\tB \t a\t\n\tX\tY\n");
+            File.WriteAllText(dir + "index.dat", "结果\t键\nC001◆S-01◆底板◆3◆Q235◆12.5◆焊接\tb \t a\t\n\tX\tY\n");
             List<DataTools.Index_Item> index = DataTools.LoadIndex(dir + "index.dat");
-            // Keys are trimmed, upper-cased after the first, sorted and tab-joined; a row without
-            // a result is skipped.
+            // Keys are trimmed, upper-cased, sorted and tab-joined; a row without a result is
+            // skipped.
             Assert.Equal("A\tB\t", index.Single().Search);
             Assert.StartsWith("C001◆", index.LinqToIndex(new[] { "b", " A", "" }));
             Assert.Equal("", index.LinqToIndex(new[] { "A" }));
