@@ -394,6 +394,11 @@ namespace ZW.NET.Tests
             Assert.False("1e5".IsNumeric() || "12a".IsNumeric() || "1.2.3".IsNumeric());
             Assert.Equal("M16(A)φ20,φ5°", "m16（a） %%c20，\tΦ5%%d\n".FormatString());
             Assert.Equal("900150983cd24fb0d6963f7d28e17f72", "abc".GetMD5());
+            // A file another reader holds open is hashed too.
+            string file = Cad.TempDir() + "abc.txt";
+            File.WriteAllText(file, "abc");
+            using (File.OpenRead(file))
+                Assert.Equal("900150983cd24fb0d6963f7d28e17f72", file.GetFileMD5());
         }
 
         /// <summary>Answers FormTools.InputBox from a timer: each step "text|button" types into
