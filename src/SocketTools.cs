@@ -65,6 +65,7 @@ namespace ZW.NET
             }
             catch
             {
+                socket.Close();
                 msgFromServer = new List<string>();
                 msgFromServer.Add("Message" + "\t" + "服务器无法连接");
             }
@@ -239,7 +240,7 @@ namespace ZW.NET
             }
             catch
             {
-
+                socket.Close();
             }
             return msgFromServer;
         }
