@@ -18,8 +18,9 @@ namespace ZW.NET
                 p.StartInfo.FileName = fileName;
                 p.Start();
             }
-            catch
+            finally
             {
+                p.Dispose();
             }
         }
     }
