@@ -34,11 +34,8 @@ namespace ZW.NET
                         {
                             //重置目标文件属性
                             File.SetAttributes(destFileName, FileAttributes.Normal);
-                            //删除文件
-                            File.Delete(destFileName);
-                            //用同名称进行拷贝
-
-                            File.Copy(sourceFileName, destFileName);
+                            //用同名称覆盖拷贝，拷贝失败时保留原文件
+                            File.Copy(sourceFileName, destFileName, true);
                             // The requested attributes are applied after every copy, so a ReadOnly
                             // destination is read-only again.
                             File.SetAttributes(destFileName, fileAttributes);
