@@ -82,7 +82,7 @@ namespace ZW.NET
         /// <returns>true or false</returns>  
         public static bool IsNumeric(this string value)
         {
-            return Regex.IsMatch(value, @"^[+-]?\d*[.]?\d*$");
+            return Regex.IsMatch(value, @"^[+-]?(\d+[.]?\d*|[.]\d+)$");
         }
         /// <summary>
         /// 把字符串转换成int
