@@ -18,7 +18,8 @@ namespace ZW.NET
             string strFilter = "";
             if (asciiCode >= 0 && asciiCode <= 255)
             {
-                ASCIIEncoding asciiEncoding = new ASCIIEncoding();
+                //ASCII只有0-127，128-255按Latin-1取字符
+                Encoding asciiEncoding = Encoding.GetEncoding("ISO-8859-1");
                 byte[] byteArray = new byte[] { (byte)asciiCode };
                 strFilter = asciiEncoding.GetString(byteArray);
             }
