@@ -18,7 +18,8 @@ namespace ZW.NET
             string strFilter = "";
             if (asciiCode >= 0 && asciiCode <= 255)
             {
-                ASCIIEncoding asciiEncoding = new ASCIIEncoding();
+                //ASCII只有0-127，128-255按Latin-1取字符
+                Encoding asciiEncoding = Encoding.GetEncoding("ISO-8859-1");
                 byte[] byteArray = new byte[] { (byte)asciiCode };
                 strFilter = asciiEncoding.GetString(byteArray);
             }
@@ -55,7 +56,7 @@ namespace ZW.NET
         {
             try
             {
-                FileStream file = new FileStream(fileName, System.IO.FileMode.Open);
+                FileStream file = new FileStream(fileName, System.IO.FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                 MD5 md5 = new MD5CryptoServiceProvider();
                 byte[] retVal = md5.ComputeHash(file);
                 file.Close();
@@ -82,7 +83,7 @@ namespace ZW.NET
         /// <returns>true or false</returns>  
         public static bool IsNumeric(this string value)
         {
-            return Regex.IsMatch(value, @"^[+-]?\d*[.]?\d*$");
+            return Regex.IsMatch(value, @"^[+-]?(\d+[.]?\d*|[.]\d+)$");
         }
         /// <summary>
         /// 把字符串转换成int

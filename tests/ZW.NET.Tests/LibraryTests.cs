@@ -250,10 +250,10 @@ namespace ZW.NET.Tests
             Assert.Equal("1101", materials.LinqToMaterial("钢板 δ10", "q235"));
             Assert.Empty(DataTools.LoadMaterial(dir + "none.dat"));
 
-            File.WriteAllText(dir + "index.dat", "结果\t键\nC001◆S-01◆底板◆3◆Q235◆12.5◆焊接\tB \t a\t\n\tX\tY\n");
+            File.WriteAllText(dir + "index.dat", "结果\t键\nC001◆S-01◆底板◆3◆Q235◆12.5◆焊接\tb \t a\t\n\tX\tY\n");
             List<DataTools.Index_Item> index = DataTools.LoadIndex(dir + "index.dat");
-            // Keys are trimmed, upper-cased after the first, sorted and tab-joined; a row without
-            // a result is skipped.
+            // Keys are trimmed, upper-cased, sorted and tab-joined; a row without a result is
+            // skipped.
             Assert.Equal("A\tB\t", index.Single().Search);
             Assert.StartsWith("C001◆", index.LinqToIndex(new[] { "b", " A", "" }));
             Assert.Equal("", index.LinqToIndex(new[] { "A" }));
@@ -286,12 +286,16 @@ namespace ZW.NET.Tests
                         Assert.Equal(small.Length, client.SendVarData(small));
                         Assert.Equal(small.Length, BitConverter.ToInt32(ReadExactly(server, 4), 0));
                         Assert.Equal(small, ReadExactly(server, small.Length));
-                        // A large message arrives whole, then the next; a peer that closes inside
-                        // a message gives null.
+                        // A large message arrives whole, then the next, then one whose length
+                        // comes in two pieces; a peer that closes inside a message gives null.
                         byte[] big = Enumerable.Range(0, 1000000).Select(i => (byte)(i * 7)).ToArray();
-                        Task<byte[][]> received = Task.Run(() => new[] { server.RecieveVarData(), server.RecieveVarData(), server.RecieveVarData() });
+                        Task<byte[][]> received = Task.Run(() => new[] { server.RecieveVarData(), server.RecieveVarData(), server.RecieveVarData(), server.RecieveVarData() });
                         client.SendVarData(big);
                         client.SendVarData(small);
+                        client.Send(BitConverter.GetBytes(small.Length), 0, 1, SocketFlags.None);
+                        System.Threading.Thread.Sleep(300);
+                        client.Send(BitConverter.GetBytes(small.Length), 1, 3, SocketFlags.None);
+                        client.Send(small);
                         client.Send(BitConverter.GetBytes(10));
                         client.Send(new byte[3]);
                         client.Shutdown(SocketShutdown.Send);
@@ -299,7 +303,8 @@ namespace ZW.NET.Tests
                         byte[][] got = await received;
                         Assert.Equal(big, got[0]);
                         Assert.Equal(small, got[1]);
-                        Assert.Null(got[2]);
+                        Assert.Equal(small, got[2]);
+                        Assert.Null(got[3]);
                     }
                 }
             }
@@ -404,6 +409,11 @@ namespace ZW.NET.Tests
             Assert.False("1e5".IsNumeric() || "12a".IsNumeric() || "1.2.3".IsNumeric());
             Assert.Equal("M16(A)φ20,φ5°", "m16（a） %%c20，\tΦ5%%d\n".FormatString());
             Assert.Equal("900150983cd24fb0d6963f7d28e17f72", "abc".GetMD5());
+            // A file another reader holds open is hashed too.
+            string file = Cad.TempDir() + "abc.txt";
+            File.WriteAllText(file, "abc");
+            using (File.OpenRead(file))
+                Assert.Equal("900150983cd24fb0d6963f7d28e17f72", file.GetFileMD5());
         }
 
         /// <summary>Answers FormTools.InputBox from a timer: each step "text|button" types into
