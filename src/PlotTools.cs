@@ -455,10 +455,9 @@ namespace ZW.NET
                                 break;
                             }
                         }
-                        // Only the longest horizontal line is ever tried as the first edge of a
-                        // border. If it has no matching partner and sides, the search ends, even
-                        // when shorter lines would form a border.
-                        if (isExt || i > 0)
+                        // Each horizontal line, longest first, is tried as the first edge of a
+                        // border, until one is found.
+                        if (isExt)
                         {
                             break;
                         }
@@ -482,9 +481,9 @@ namespace ZW.NET
                         || line.StartPoint.X < minPoint.X - 0.01 * width
                         || line.StartPoint.X > maxPoint.X + 0.01 * width).ToList();
                 }
-                // The first border found is built from the longest horizontal lines, so its area
-                // serves as the reference. Borders smaller than 10% of it are thrown away as inner
-                // boxes.
+                // The first border found is built from the longest horizontal lines that form
+                // one, so its area serves as the reference. Borders smaller than 10% of it are
+                // thrown away as inner boxes.
                 if (exts.Count > 0)
                 {
                     double max = (exts[0].MaxPoint.X - exts[0].MinPoint.X) * (exts[0].MaxPoint.Y - exts[0].MinPoint.Y);

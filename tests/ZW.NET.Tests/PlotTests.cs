@@ -260,6 +260,13 @@ namespace ZW.NET.Tests
                 tr.Commit();
             }
             Assert.Equal(new[] { "0,1000 210,1297", "300,1000 1140,1594", "0,0 420,297" }, PlotTools.GetFrame(db).Select(Text));
+
+            // The two longest horizontal lines (an axis and a base line) are no border pair.
+            db = Cad.NewDrawing();
+            foreach (Entity e in Rect(0, 0, 420, 297)) Cad.Add(db, e);
+            Cad.Add(db, new Line(new Point3d(-100, 150, 0), new Point3d(900, 150, 0)));
+            Cad.Add(db, new Line(new Point3d(-50, -20, 0), new Point3d(550, -20, 0)));
+            Assert.Equal(new[] { "0,0 420,297" }, PlotTools.GetFrame(db).Select(Text));
         }
 
         // MergeFrame: overlapping or touching frames become their union in the first one's place;
