@@ -152,11 +152,19 @@ namespace ZW.NET
 					// type and spec, md stays 0 and the result is 0.
 					double wz = System.Math.Abs(System.Math.Round(md * cd /1000, 2));
 					textBoxXC_ZL.Text = wz.ToString();
+					buttonXC_OK.Enabled = true;
 				}
 				else
 				{
 					textBoxXC_ZL.Text = "#VALUE!";
+					buttonXC_OK.Enabled = false;
 				}
+			}
+			else
+			{
+				// As for plates, an empty length clears the result and disables the button.
+				textBoxXC_ZL.Text = "";
+				buttonXC_OK.Enabled = false;
 			}
 			string strWJ = textBoxGZ_WJ.Text;  //管径 外径
 			string strNJ = textBoxGZ_NJ.Text;  // 内径 或者 壁厚
@@ -164,6 +172,7 @@ namespace ZW.NET
 			if (strWJ == "" || strWJ == null || strNJ == "" || strNJ == null || strCD_GZ == "" || strCD_GZ == null)
 			{
 				textBoxGZ_ZL.Text = "";
+				buttonGZ_OK.Enabled = false;
 			}
 			else
 			{
@@ -189,10 +198,12 @@ namespace ZW.NET
 						wz = System.Math.Abs(System.Math.Round(System.Math.PI / 4 * (System.Math.Pow(wj, 2) - System.Math.Pow(wj-2*nj, 2)) * cd * 0.00000785, 2));
 					}
 					textBoxGZ_ZL.Text = wz.ToString();
+					buttonGZ_OK.Enabled = true;
 				}
 				else
 				{
 					textBoxGZ_ZL.Text = "#VALUE!";
+					buttonGZ_OK.Enabled = false;
 				}
 			}
 		}

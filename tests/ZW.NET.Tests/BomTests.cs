@@ -185,6 +185,15 @@ namespace ZW.NET.Tests
             spec.SelectedItem = "[12.6";
             Cad.Field<TextBox>(form, "textBoxXC_CD").Text = "2000";
             Assert.Equal("24.64", Cad.Field<TextBox>(form, "textBoxXC_ZL").Text);
+            // A cleared or non-numeric length leaves no weight to write.
+            Button profileOk = Cad.Field<Button>(form, "buttonXC_OK");
+            Assert.True(profileOk.Enabled);
+            Cad.Field<TextBox>(form, "textBoxXC_CD").Text = "";
+            Assert.Equal("", Cad.Field<TextBox>(form, "textBoxXC_ZL").Text);
+            Assert.False(profileOk.Enabled);
+            Cad.Field<TextBox>(form, "textBoxXC_CD").Text = "2m";
+            Assert.Equal("#VALUE!", Cad.Field<TextBox>(form, "textBoxXC_ZL").Text);
+            Assert.False(profileOk.Enabled);
 
             Cad.Field<TextBox>(form, "textBoxGZ_WJ").Text = "100";
             Cad.Field<TextBox>(form, "textBoxGZ_NJ").Text = "80";
