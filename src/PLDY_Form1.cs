@@ -594,67 +594,80 @@ namespace ZW.NET
                                 {
                                     Document docTemplate = ZWTools.LoadTemplate(folder_files[i], true);
                                     Database dbTemplate = docTemplate.Database;
-                                    using (DocumentLock docLockTemplate = docTemplate.LockDocument())
+                                    try
                                     {
-                                        using (Transaction acTrans = dbTemplate.TransactionManager.StartTransaction())
+                                        using (DocumentLock docLockTemplate = docTemplate.LockDocument())
                                         {
-                                            Application.SetSystemVariable("BACKGROUNDPLOT", 0);
-                                            PlotEngine pe = PlotFactory.CreatePublishEngine();
-                                            pe.BeginPlot(null, null);
-                                            outline = PlotTools.GetFrame(dbTemplate);
-                                            for (int j = 0; j < outline.Count; j++)
+                                            using (Transaction acTrans = dbTemplate.TransactionManager.StartTransaction())
                                             {
-
-                                                // A drawing with one frame gives name.pdf. With
-                                                // several frames, each is plotted to name_j.pdf,
-                                                // starting at j = 0.
-                                                string file = pdf_dir + StringTools.GetMainName(folder_files[i]) + ".pdf";
-                                                if (outline.Count > 1)
+                                                Application.SetSystemVariable("BACKGROUNDPLOT", 0);
+                                                PlotEngine pe = PlotFactory.CreatePublishEngine();
+                                                pe.BeginPlot(null, null);
+                                                try
                                                 {
-                                                    file = pdf_dir + StringTools.GetMainName(folder_files[i]) + "_" + j + ".pdf";
-                                                }
+                                                    outline = PlotTools.GetFrame(dbTemplate);
+                                                    for (int j = 0; j < outline.Count; j++)
+                                                    {
 
-                                                // Unlike the merged flows, there is no try around
-                                                // each frame here. One failing frame abandons the
-                                                // rest of this drawing through the outer catch.
-                                                if (outline[j].MaxPoint.X - outline[j].MinPoint.X > outline[j].MaxPoint.Y - outline[j].MinPoint.Y)
-                                                {
-                                                    if (this.checkBoxHD.Checked == true)
-                                                    {
-                                                        PlotTools.PrintFrame(pe, "DWG to PDF.pc5", "ISO full bleed A1 (841.00 x 594.00 毫米)", outline[j], PlotRotation.Degrees000, file);
-                                                    }
-                                                    else
-                                                    {
-                                                        PlotTools.PrintFrame(pe, "DWG to PDF.pc5", "ISO full bleed A3 (420.00 x 297.00 毫米)", outline[j], PlotRotation.Degrees000, file);
-                                                    }
-                                                }
-                                                else
-                                                {
-                                                    if (this.checkBoxHD.Checked == true)
-                                                    {
-                                                        PlotTools.PrintFrame(pe, "DWG to PDF.pc5", "ISO full bleed A2 (420.00 x 594.00 毫米)", outline[j], PlotRotation.Degrees000, file);
-                                                    }
-                                                    else
-                                                    {
-                                                        PlotTools.PrintFrame(pe, "DWG to PDF.pc5", "ISO full bleed A4 (210.00 x 297.00 毫米)", outline[j], PlotRotation.Degrees000, file);
-                                                    }
-                                                }
-                                                //处理因为打印而生成的PDF文件
-                                                PDF_File file_pdf = new PDF_File();
-                                                file_pdf.FileName = file;
-                                                file_pdf.Outline = StringTools.GetMainName(folder_files[i]);
-                                                pdfList.Add(file_pdf);
+                                                        // A drawing with one frame gives name.pdf. With
+                                                        // several frames, each is plotted to name_j.pdf,
+                                                        // starting at j = 0.
+                                                        string file = pdf_dir + StringTools.GetMainName(folder_files[i]) + ".pdf";
+                                                        if (outline.Count > 1)
+                                                        {
+                                                            file = pdf_dir + StringTools.GetMainName(folder_files[i]) + "_" + j + ".pdf";
+                                                        }
 
+                                                        // Unlike the merged flows, there is no try around
+                                                        // each frame here. One failing frame abandons the
+                                                        // rest of this drawing through the outer catch; the
+                                                        // engine is still ended and the drawing closed.
+                                                        if (outline[j].MaxPoint.X - outline[j].MinPoint.X > outline[j].MaxPoint.Y - outline[j].MinPoint.Y)
+                                                        {
+                                                            if (this.checkBoxHD.Checked == true)
+                                                            {
+                                                                PlotTools.PrintFrame(pe, "DWG to PDF.pc5", "ISO full bleed A1 (841.00 x 594.00 毫米)", outline[j], PlotRotation.Degrees000, file);
+                                                            }
+                                                            else
+                                                            {
+                                                                PlotTools.PrintFrame(pe, "DWG to PDF.pc5", "ISO full bleed A3 (420.00 x 297.00 毫米)", outline[j], PlotRotation.Degrees000, file);
+                                                            }
+                                                        }
+                                                        else
+                                                        {
+                                                            if (this.checkBoxHD.Checked == true)
+                                                            {
+                                                                PlotTools.PrintFrame(pe, "DWG to PDF.pc5", "ISO full bleed A2 (420.00 x 594.00 毫米)", outline[j], PlotRotation.Degrees000, file);
+                                                            }
+                                                            else
+                                                            {
+                                                                PlotTools.PrintFrame(pe, "DWG to PDF.pc5", "ISO full bleed A4 (210.00 x 297.00 毫米)", outline[j], PlotRotation.Degrees000, file);
+                                                            }
+                                                        }
+                                                        //处理因为打印而生成的PDF文件
+                                                        PDF_File file_pdf = new PDF_File();
+                                                        file_pdf.FileName = file;
+                                                        file_pdf.Outline = StringTools.GetMainName(folder_files[i]);
+                                                        pdfList.Add(file_pdf);
+
+                                                    }
+                                                }
+                                                finally
+                                                {
+                                                    pe.EndPlot(null);
+                                                    pe.Destroy();
+                                                }
+                                                acTrans.Commit();
                                             }
-                                            pe.EndPlot(null);
-                                            pe.Destroy();
-                                            acTrans.Commit();
                                         }
                                     }
-                                    string pres_key = StringTools.Chr(27);
-                                    docTemplate.SendStringToExecute(pres_key + pres_key, true, false, false);
-                                    docTemplate.CloseAndDiscard();
-                                    docTemplate.Dispose();
+                                    finally
+                                    {
+                                        string pres_key = StringTools.Chr(27);
+                                        docTemplate.SendStringToExecute(pres_key + pres_key, true, false, false);
+                                        docTemplate.CloseAndDiscard();
+                                        docTemplate.Dispose();
+                                    }
                                 }
                                 catch
                                 {

@@ -137,14 +137,20 @@ namespace ZW.NET.Tests
         }
 
         // Job 12, 批量转换: one PDF per drawing in a new subfolder named by the time; a drawing with
-        // two frames gives one merged PDF of two pages (the page files are removed).
+        // two frames gives one merged PDF of two pages (the page files are removed). A drawing
+        // whose frame fails to plot (here its page file's name is one byte too long) is closed
+        // and leaves no plot running, so the next batch runs.
         [Fact]
         public void PldyBatchWritesOnePdfPerDrawing()
         {
-            string dir = Cad.TempDir();
+            string dir = Cad.TempDir(), failing = Cad.TempDir();
             FileCommandTests.SaveDrawing(dir + "one.dwg", Rect(0, 0, 420, 297));
             FileCommandTests.SaveDrawing(dir + "two.dwg", Rect(0, 0, 420, 297).Append(Box(500, 0, 210, 297)).ToArray());
+            FileCommandTests.SaveDrawing(failing + new string('x', 250) + ".dwg", Rect(0, 0, 420, 297).Append(Box(500, 0, 210, 297)).ToArray());
             PLDY_Form1 form = ShowPldy(false);
+            int open = Application.DocumentManager.Count;
+            Press(form, "buttonBatch", failing, DialogResult.Yes);
+            Assert.Equal(open, Application.DocumentManager.Count);
             DateTime start = DateTime.Now.AddSeconds(-1);
 
             Press(form, "buttonBatch", dir, DialogResult.Yes);
