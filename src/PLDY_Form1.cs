@@ -586,6 +586,7 @@ namespace ZW.NET
                         try
                         {
                             System.IO.Directory.CreateDirectory(pdf_dir);
+                            List<string> ErrFiles = new List<string>();
                             for (int i = 0; i < folder_files.Count; i++)
                             {
                                 List<PDF_File> pdfList = new List<PDF_File>();
@@ -671,6 +672,7 @@ namespace ZW.NET
                                 }
                                 catch
                                 {
+                                    ErrFiles.Add(folder_files[i]);
                                 }
                                 // Only drawings with two or more pages are merged. A single-frame
                                 // drawing's PDF is already the final name.pdf and is left as is.
@@ -730,8 +732,14 @@ namespace ZW.NET
                                     }
                                     catch
                                     {
+                                        ErrFiles.Add(folder_files[i]);
                                     }
                                 }
+                            }
+                            //提示失败的文件
+                            if (ErrFiles.Count > 0)
+                            {
+                                MessageBox.Show("以下文件未能正常打印:\n\n" + string.Join("\n", ErrFiles), this.Text);
                             }
                         }
                         catch (Exception exp)
