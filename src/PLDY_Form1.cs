@@ -208,35 +208,38 @@ namespace ZW.NET
                                 //合并到一个PDF文件
                                 //每个PDF文件都放在一个页面里
                                 iTextSharp.text.Document document = new iTextSharp.text.Document();
-                                PdfWriter writer = PdfWriter.GetInstance(document, new System.IO.FileStream(pdfFile, System.IO.FileMode.Create));
-                                document.Open();
-                                PdfContentByte cb = writer.DirectContent;
-
-                                for (int i = 0; i < pdfList.Count; i++)
+                                using (System.IO.FileStream stream = new System.IO.FileStream(pdfFile, System.IO.FileMode.Create))
                                 {
-                                    // The temp file is read fully into memory and closed before
-                                    // iTextSharp parses it. This way no handle stays open on it
-                                    // when the cleanup below deletes it.
-                                    System.IO.FileStream fs = new System.IO.FileStream(pdfList[i], System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
-                                    byte[] mData = new byte[fs.Length];
-                                    fs.Read(mData, 0, mData.Length);
-                                    fs.Close();
-                                    PdfReader reader = new PdfReader(mData);
-                                    PdfDictionary pdfDict = reader.GetPageN(1);
-                                    Rectangle pageSize = PdfReader.GetPageSize(pdfDict);
-                                    // The page size must be set before NewPage. Otherwise the new
-                                    // page keeps the previous sheet's size, and mixed A3/A4 pages
-                                    // would be cropped or padded.
-                                    document.SetPageSize(pageSize);
-                                    document.NewPage();
-                                    PdfImportedPage npage = writer.GetImportedPage(reader, 1);
-                                    // The page is placed at the origin without scaling, so it
-                                    // fills exactly the page sized from it above.
-                                    cb.AddTemplate(npage, 0, 0);
-                                    mData = new byte[] { };
+                                    PdfWriter writer = PdfWriter.GetInstance(document, stream);
+                                    document.Open();
+                                    PdfContentByte cb = writer.DirectContent;
+
+                                    for (int i = 0; i < pdfList.Count; i++)
+                                    {
+                                        // The temp file is read fully into memory and closed before
+                                        // iTextSharp parses it. This way no handle stays open on it
+                                        // when the cleanup below deletes it.
+                                        System.IO.FileStream fs = new System.IO.FileStream(pdfList[i], System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
+                                        byte[] mData = new byte[fs.Length];
+                                        fs.Read(mData, 0, mData.Length);
+                                        fs.Close();
+                                        PdfReader reader = new PdfReader(mData);
+                                        PdfDictionary pdfDict = reader.GetPageN(1);
+                                        Rectangle pageSize = PdfReader.GetPageSize(pdfDict);
+                                        // The page size must be set before NewPage. Otherwise the new
+                                        // page keeps the previous sheet's size, and mixed A3/A4 pages
+                                        // would be cropped or padded.
+                                        document.SetPageSize(pageSize);
+                                        document.NewPage();
+                                        PdfImportedPage npage = writer.GetImportedPage(reader, 1);
+                                        // The page is placed at the origin without scaling, so it
+                                        // fills exactly the page sized from it above.
+                                        cb.AddTemplate(npage, 0, 0);
+                                        mData = new byte[] { };
+                                    }
+                                    document.Close();
+                                    document.Dispose();
                                 }
-                                document.Close();
-                                document.Dispose();
                                 // Cleanup failures are ignored. The merged PDF is already
                                 // complete, and leftover temp files only cost disk space.
                                 try
@@ -455,33 +458,36 @@ namespace ZW.NET
                                 //合并到一个PDF文件
                                 //每个PDF文件都放在一个页面里
                                 iTextSharp.text.Document document = new iTextSharp.text.Document();
-                                PdfWriter writer = PdfWriter.GetInstance(document, new System.IO.FileStream(pdfFile, System.IO.FileMode.Create));
-                                document.Open();
-                                PdfContentByte cb = writer.DirectContent;
-                                PdfOutline root = writer.RootOutline;
-                                for (int i = 0; i < pdfList.Count; i++)
+                                using (System.IO.FileStream stream = new System.IO.FileStream(pdfFile, System.IO.FileMode.Create))
                                 {
-                                    System.IO.FileStream fs = new System.IO.FileStream(pdfList[i].FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
-                                    byte[] mData = new byte[fs.Length];
-                                    fs.Read(mData, 0, mData.Length);
-                                    fs.Close();
-                                    PdfReader reader = new PdfReader(mData);
-                                    PdfDictionary pdfDict = reader.GetPageN(1);
-                                    Rectangle pageSize = PdfReader.GetPageSize(pdfDict);
-                                    document.SetPageSize(pageSize);
-                                    document.NewPage();
-                                    PdfImportedPage npage = writer.GetImportedPage(reader, 1);
-                                    cb.AddTemplate(npage, 0, 0);
-                                    mData = new byte[] { };
+                                    PdfWriter writer = PdfWriter.GetInstance(document, stream);
+                                    document.Open();
+                                    PdfContentByte cb = writer.DirectContent;
+                                    PdfOutline root = writer.RootOutline;
+                                    for (int i = 0; i < pdfList.Count; i++)
+                                    {
+                                        System.IO.FileStream fs = new System.IO.FileStream(pdfList[i].FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
+                                        byte[] mData = new byte[fs.Length];
+                                        fs.Read(mData, 0, mData.Length);
+                                        fs.Close();
+                                        PdfReader reader = new PdfReader(mData);
+                                        PdfDictionary pdfDict = reader.GetPageN(1);
+                                        Rectangle pageSize = PdfReader.GetPageSize(pdfDict);
+                                        document.SetPageSize(pageSize);
+                                        document.NewPage();
+                                        PdfImportedPage npage = writer.GetImportedPage(reader, 1);
+                                        cb.AddTemplate(npage, 0, 0);
+                                        mData = new byte[] { };
 
 
-                                    //实现大纲功能
-                                    PdfAction action = PdfAction.GotoLocalPage(i + 1, new PdfDestination(PdfDestination.FIT), writer);
-                                    new PdfOutline(root, action, pdfList[i].Outline);
+                                        //实现大纲功能
+                                        PdfAction action = PdfAction.GotoLocalPage(i + 1, new PdfDestination(PdfDestination.FIT), writer);
+                                        new PdfOutline(root, action, pdfList[i].Outline);
 
+                                    }
+                                    document.Close();
+                                    document.Dispose();
                                 }
-                                document.Close();
-                                document.Dispose();
                                 //删除临时文件
                                 try
                                 {
@@ -687,32 +693,35 @@ namespace ZW.NET
                                         // once merged.
                                         string mergeFile = pdf_dir + StringTools.GetMainName(folder_files[i]) + ".pdf";
                                         iTextSharp.text.Document document = new iTextSharp.text.Document();
-                                        PdfWriter writer = PdfWriter.GetInstance(document, new System.IO.FileStream(mergeFile, System.IO.FileMode.Create));
-                                        document.Open();
-                                        PdfContentByte cb = writer.DirectContent;
-                                        PdfOutline root = writer.RootOutline;
-                                        for (int q = 0; q < pdfList.Count; q++)
+                                        using (System.IO.FileStream stream = new System.IO.FileStream(mergeFile, System.IO.FileMode.Create))
                                         {
-                                            System.IO.FileStream fs = new System.IO.FileStream(pdfList[q].FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
-                                            byte[] mData = new byte[fs.Length];
-                                            fs.Read(mData, 0, mData.Length);
-                                            fs.Close();
-                                            PdfReader reader = new PdfReader(mData);
-                                            PdfDictionary pdfDict = reader.GetPageN(1);
-                                            Rectangle pageSize = PdfReader.GetPageSize(pdfDict);
-                                            document.SetPageSize(pageSize);
-                                            document.NewPage();
-                                            PdfImportedPage npage = writer.GetImportedPage(reader, 1);
-                                            cb.AddTemplate(npage, 0, 0);
-                                            mData = new byte[] { };
+                                            PdfWriter writer = PdfWriter.GetInstance(document, stream);
+                                            document.Open();
+                                            PdfContentByte cb = writer.DirectContent;
+                                            PdfOutline root = writer.RootOutline;
+                                            for (int q = 0; q < pdfList.Count; q++)
+                                            {
+                                                System.IO.FileStream fs = new System.IO.FileStream(pdfList[q].FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
+                                                byte[] mData = new byte[fs.Length];
+                                                fs.Read(mData, 0, mData.Length);
+                                                fs.Close();
+                                                PdfReader reader = new PdfReader(mData);
+                                                PdfDictionary pdfDict = reader.GetPageN(1);
+                                                Rectangle pageSize = PdfReader.GetPageSize(pdfDict);
+                                                document.SetPageSize(pageSize);
+                                                document.NewPage();
+                                                PdfImportedPage npage = writer.GetImportedPage(reader, 1);
+                                                cb.AddTemplate(npage, 0, 0);
+                                                mData = new byte[] { };
 
 
-                                            //实现大纲功能
-                                            PdfAction action = PdfAction.GotoLocalPage(q + 1, new PdfDestination(PdfDestination.FIT), writer);
-                                            new PdfOutline(root, action, pdfList[q].Outline);
+                                                //实现大纲功能
+                                                PdfAction action = PdfAction.GotoLocalPage(q + 1, new PdfDestination(PdfDestination.FIT), writer);
+                                                new PdfOutline(root, action, pdfList[q].Outline);
+                                            }
+                                            document.Close();
+                                            document.Dispose();
                                         }
-                                        document.Close();
-                                        document.Dispose();
                                         //删除临时文件
                                         try
                                         {
