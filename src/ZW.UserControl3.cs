@@ -229,16 +229,22 @@ namespace ZW.NET
         {
             Panel control = (Panel)sender;
             // A light line over a dark line gives a raised edge above the open group.
-            e.Graphics.DrawLine(new Pen(Color.FromArgb(160, 160, 160)), 0, 0, control.Width, 0);
-            e.Graphics.DrawLine(new Pen(Color.FromArgb(105, 105, 105)), 0, 1, control.Width, 1);
+            using (Pen light = new Pen(Color.FromArgb(160, 160, 160)), dark = new Pen(Color.FromArgb(105, 105, 105)))
+            {
+                e.Graphics.DrawLine(light, 0, 0, control.Width, 0);
+                e.Graphics.DrawLine(dark, 0, 1, control.Width, 1);
+            }
         }
 
         private void panelDown_Paint(object sender, PaintEventArgs e)
         {
             Panel control = (Panel)sender;
             // The reverse of panelUp_Paint: a dark line over a light line closes the group below.
-            e.Graphics.DrawLine(new Pen(Color.FromArgb(105, 105, 105)), 0, 0, control.Width, 0);
-            e.Graphics.DrawLine(new Pen(Color.FromArgb(160, 160, 160)), 0, 1, control.Width, 1);
+            using (Pen light = new Pen(Color.FromArgb(160, 160, 160)), dark = new Pen(Color.FromArgb(105, 105, 105)))
+            {
+                e.Graphics.DrawLine(dark, 0, 0, control.Width, 0);
+                e.Graphics.DrawLine(light, 0, 1, control.Width, 1);
+            }
         }
 
         /// <summary>
@@ -316,7 +322,10 @@ namespace ZW.NET
             label.BorderStyle = BorderStyle.None;
             // Draws a hover frame straight onto the label surface: white on the left and top, grey
             // on the right and bottom. The frame is not kept and is lost on the next repaint.
-            ControlPaint.DrawBorder(label.CreateGraphics(), label.ClientRectangle, Color.White, 1, ButtonBorderStyle.Solid, Color.White, 1, ButtonBorderStyle.Solid, Color.FromArgb(160, 160, 160), 1, ButtonBorderStyle.Solid, Color.FromArgb(160, 160, 160), 1, ButtonBorderStyle.Solid);
+            using (Graphics graphics = label.CreateGraphics())
+            {
+                ControlPaint.DrawBorder(graphics, label.ClientRectangle, Color.White, 1, ButtonBorderStyle.Solid, Color.White, 1, ButtonBorderStyle.Solid, Color.FromArgb(160, 160, 160), 1, ButtonBorderStyle.Solid, Color.FromArgb(160, 160, 160), 1, ButtonBorderStyle.Solid);
+            }
             // Focus moves to the panel itself so the hover effects respond without the user
             // clicking first.
             this.Focus();
@@ -339,7 +348,10 @@ namespace ZW.NET
             Label label = (Label)sender;
             label.BorderStyle = BorderStyle.None;
             // Paints over the hover frame in the label's own back colour to erase it.
-            ControlPaint.DrawBorder(label.CreateGraphics(), label.ClientRectangle, label.BackColor, 1, ButtonBorderStyle.Solid, label.BackColor, 1, ButtonBorderStyle.Solid, label.BackColor, 1, ButtonBorderStyle.Solid, label.BackColor, 1, ButtonBorderStyle.Solid);
+            using (Graphics graphics = label.CreateGraphics())
+            {
+                ControlPaint.DrawBorder(graphics, label.ClientRectangle, label.BackColor, 1, ButtonBorderStyle.Solid, label.BackColor, 1, ButtonBorderStyle.Solid, label.BackColor, 1, ButtonBorderStyle.Solid, label.BackColor, 1, ButtonBorderStyle.Solid);
+            }
         }
 
         /// <summary>
