@@ -364,8 +364,8 @@ namespace ZW.NET
             string sData = label.Tag.ToString();
             Document doc = ZwSoft.ZwCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
             // Command arguments: activate the document, do not wrap up an inactive document, and
-            // do not echo the command.
-            doc.SendStringToExecute(sData + "\n", true, false, false);
+            // do not echo the command. With no drawing open, the click does nothing.
+            doc?.SendStringToExecute(sData + "\n", true, false, false);
         }
 
         private void label2_MouseEnter(object sender, EventArgs e)
