@@ -162,10 +162,10 @@ namespace ZW.NET
                 {
                     palSet = new PaletteSet("ZW.NET");
                     palSet.Style = PaletteSetStyles.ShowTabForSingle;
-                    palSet.Style = PaletteSetStyles.NameEditable;
-                    palSet.Style = PaletteSetStyles.ShowAutoHideButton;
-                    palSet.Style = PaletteSetStyles.ShowPropertiesMenu;
-                    palSet.Style = PaletteSetStyles.ShowCloseButton;
+                    palSet.Style |= PaletteSetStyles.NameEditable;
+                    palSet.Style |= PaletteSetStyles.ShowAutoHideButton;
+                    palSet.Style |= PaletteSetStyles.ShowPropertiesMenu;
+                    palSet.Style |= PaletteSetStyles.ShowCloseButton;
                     UserControl myPaletteCotrol = new UserControl3();
                     myPaletteCotrol.Dock = DockStyle.Fill;
                     palSet.Add("ZW.NET", myPaletteCotrol);
