@@ -231,6 +231,7 @@ namespace ZW.NET
             dlg.ShowDialog();
             //返回值
             List<string> lst = (List<string>)(dlg.Tag);
+            dlg.Dispose();
             // Cancel or the title-bar close leaves Tag untouched, so the value passed in comes
             // back.
             return lst[0];
