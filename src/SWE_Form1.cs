@@ -369,8 +369,11 @@ namespace ZW.NET
 			e.DrawBackground();
 			e.DrawFocusRectangle();
 			// The 3-pixel offset centres the text in the 20-pixel item height.
-			e.Graphics.DrawString(comboBox.Items[e.Index].ToString(), e.Font,
-									new SolidBrush(e.ForeColor), e.Bounds.X, e.Bounds.Y + 3);
+			using (SolidBrush brush = new SolidBrush(e.ForeColor))
+			{
+				e.Graphics.DrawString(comboBox.Items[e.Index].ToString(), e.Font,
+										brush, e.Bounds.X, e.Bounds.Y + 3);
+			}
 		}
 		private void comboBoxXC_GG_DrawItem(object sender, DrawItemEventArgs e)
 		{
@@ -378,8 +381,11 @@ namespace ZW.NET
 			if (e.Index < 0) { return; }
 			e.DrawBackground();
 			e.DrawFocusRectangle();
-			e.Graphics.DrawString(comboBox.Items[e.Index].ToString(), e.Font,
-									new SolidBrush(e.ForeColor), e.Bounds.X, e.Bounds.Y + 3);
+			using (SolidBrush brush = new SolidBrush(e.ForeColor))
+			{
+				e.Graphics.DrawString(comboBox.Items[e.Index].ToString(), e.Font,
+										brush, e.Bounds.X, e.Bounds.Y + 3);
+			}
 		}
 
 		private void buttonZD_OK_Click(object sender, EventArgs e)
