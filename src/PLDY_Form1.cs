@@ -208,35 +208,38 @@ namespace ZW.NET
                                 //合并到一个PDF文件
                                 //每个PDF文件都放在一个页面里
                                 iTextSharp.text.Document document = new iTextSharp.text.Document();
-                                PdfWriter writer = PdfWriter.GetInstance(document, new System.IO.FileStream(pdfFile, System.IO.FileMode.Create));
-                                document.Open();
-                                PdfContentByte cb = writer.DirectContent;
-
-                                for (int i = 0; i < pdfList.Count; i++)
+                                using (System.IO.FileStream stream = new System.IO.FileStream(pdfFile, System.IO.FileMode.Create))
                                 {
-                                    // The temp file is read fully into memory and closed before
-                                    // iTextSharp parses it. This way no handle stays open on it
-                                    // when the cleanup below deletes it.
-                                    System.IO.FileStream fs = new System.IO.FileStream(pdfList[i], System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
-                                    byte[] mData = new byte[fs.Length];
-                                    fs.Read(mData, 0, mData.Length);
-                                    fs.Close();
-                                    PdfReader reader = new PdfReader(mData);
-                                    PdfDictionary pdfDict = reader.GetPageN(1);
-                                    Rectangle pageSize = PdfReader.GetPageSize(pdfDict);
-                                    // The page size must be set before NewPage. Otherwise the new
-                                    // page keeps the previous sheet's size, and mixed A3/A4 pages
-                                    // would be cropped or padded.
-                                    document.SetPageSize(pageSize);
-                                    document.NewPage();
-                                    PdfImportedPage npage = writer.GetImportedPage(reader, 1);
-                                    // The page is placed at the origin without scaling, so it
-                                    // fills exactly the page sized from it above.
-                                    cb.AddTemplate(npage, 0, 0);
-                                    mData = new byte[] { };
+                                    PdfWriter writer = PdfWriter.GetInstance(document, stream);
+                                    document.Open();
+                                    PdfContentByte cb = writer.DirectContent;
+
+                                    for (int i = 0; i < pdfList.Count; i++)
+                                    {
+                                        // The temp file is read fully into memory and closed before
+                                        // iTextSharp parses it. This way no handle stays open on it
+                                        // when the cleanup below deletes it.
+                                        System.IO.FileStream fs = new System.IO.FileStream(pdfList[i], System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
+                                        byte[] mData = new byte[fs.Length];
+                                        fs.Read(mData, 0, mData.Length);
+                                        fs.Close();
+                                        PdfReader reader = new PdfReader(mData);
+                                        PdfDictionary pdfDict = reader.GetPageN(1);
+                                        Rectangle pageSize = PdfReader.GetPageSize(pdfDict);
+                                        // The page size must be set before NewPage. Otherwise the new
+                                        // page keeps the previous sheet's size, and mixed A3/A4 pages
+                                        // would be cropped or padded.
+                                        document.SetPageSize(pageSize);
+                                        document.NewPage();
+                                        PdfImportedPage npage = writer.GetImportedPage(reader, 1);
+                                        // The page is placed at the origin without scaling, so it
+                                        // fills exactly the page sized from it above.
+                                        cb.AddTemplate(npage, 0, 0);
+                                        mData = new byte[] { };
+                                    }
+                                    document.Close();
+                                    document.Dispose();
                                 }
-                                document.Close();
-                                document.Dispose();
                                 // Cleanup failures are ignored. The merged PDF is already
                                 // complete, and leftover temp files only cost disk space.
                                 try
@@ -455,33 +458,36 @@ namespace ZW.NET
                                 //合并到一个PDF文件
                                 //每个PDF文件都放在一个页面里
                                 iTextSharp.text.Document document = new iTextSharp.text.Document();
-                                PdfWriter writer = PdfWriter.GetInstance(document, new System.IO.FileStream(pdfFile, System.IO.FileMode.Create));
-                                document.Open();
-                                PdfContentByte cb = writer.DirectContent;
-                                PdfOutline root = writer.RootOutline;
-                                for (int i = 0; i < pdfList.Count; i++)
+                                using (System.IO.FileStream stream = new System.IO.FileStream(pdfFile, System.IO.FileMode.Create))
                                 {
-                                    System.IO.FileStream fs = new System.IO.FileStream(pdfList[i].FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
-                                    byte[] mData = new byte[fs.Length];
-                                    fs.Read(mData, 0, mData.Length);
-                                    fs.Close();
-                                    PdfReader reader = new PdfReader(mData);
-                                    PdfDictionary pdfDict = reader.GetPageN(1);
-                                    Rectangle pageSize = PdfReader.GetPageSize(pdfDict);
-                                    document.SetPageSize(pageSize);
-                                    document.NewPage();
-                                    PdfImportedPage npage = writer.GetImportedPage(reader, 1);
-                                    cb.AddTemplate(npage, 0, 0);
-                                    mData = new byte[] { };
+                                    PdfWriter writer = PdfWriter.GetInstance(document, stream);
+                                    document.Open();
+                                    PdfContentByte cb = writer.DirectContent;
+                                    PdfOutline root = writer.RootOutline;
+                                    for (int i = 0; i < pdfList.Count; i++)
+                                    {
+                                        System.IO.FileStream fs = new System.IO.FileStream(pdfList[i].FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
+                                        byte[] mData = new byte[fs.Length];
+                                        fs.Read(mData, 0, mData.Length);
+                                        fs.Close();
+                                        PdfReader reader = new PdfReader(mData);
+                                        PdfDictionary pdfDict = reader.GetPageN(1);
+                                        Rectangle pageSize = PdfReader.GetPageSize(pdfDict);
+                                        document.SetPageSize(pageSize);
+                                        document.NewPage();
+                                        PdfImportedPage npage = writer.GetImportedPage(reader, 1);
+                                        cb.AddTemplate(npage, 0, 0);
+                                        mData = new byte[] { };
 
 
-                                    //实现大纲功能
-                                    PdfAction action = PdfAction.GotoLocalPage(i + 1, new PdfDestination(PdfDestination.FIT), writer);
-                                    new PdfOutline(root, action, pdfList[i].Outline);
+                                        //实现大纲功能
+                                        PdfAction action = PdfAction.GotoLocalPage(i + 1, new PdfDestination(PdfDestination.FIT), writer);
+                                        new PdfOutline(root, action, pdfList[i].Outline);
 
+                                    }
+                                    document.Close();
+                                    document.Dispose();
                                 }
-                                document.Close();
-                                document.Dispose();
                                 //删除临时文件
                                 try
                                 {
@@ -586,6 +592,7 @@ namespace ZW.NET
                         try
                         {
                             System.IO.Directory.CreateDirectory(pdf_dir);
+                            List<string> ErrFiles = new List<string>();
                             for (int i = 0; i < folder_files.Count; i++)
                             {
                                 List<PDF_File> pdfList = new List<PDF_File>();
@@ -594,70 +601,84 @@ namespace ZW.NET
                                 {
                                     Document docTemplate = ZWTools.LoadTemplate(folder_files[i], true);
                                     Database dbTemplate = docTemplate.Database;
-                                    using (DocumentLock docLockTemplate = docTemplate.LockDocument())
+                                    try
                                     {
-                                        using (Transaction acTrans = dbTemplate.TransactionManager.StartTransaction())
+                                        using (DocumentLock docLockTemplate = docTemplate.LockDocument())
                                         {
-                                            Application.SetSystemVariable("BACKGROUNDPLOT", 0);
-                                            PlotEngine pe = PlotFactory.CreatePublishEngine();
-                                            pe.BeginPlot(null, null);
-                                            outline = PlotTools.GetFrame(dbTemplate);
-                                            for (int j = 0; j < outline.Count; j++)
+                                            using (Transaction acTrans = dbTemplate.TransactionManager.StartTransaction())
                                             {
-
-                                                // A drawing with one frame gives name.pdf. With
-                                                // several frames, each is plotted to name_j.pdf,
-                                                // starting at j = 0.
-                                                string file = pdf_dir + StringTools.GetMainName(folder_files[i]) + ".pdf";
-                                                if (outline.Count > 1)
+                                                Application.SetSystemVariable("BACKGROUNDPLOT", 0);
+                                                PlotEngine pe = PlotFactory.CreatePublishEngine();
+                                                pe.BeginPlot(null, null);
+                                                try
                                                 {
-                                                    file = pdf_dir + StringTools.GetMainName(folder_files[i]) + "_" + j + ".pdf";
-                                                }
+                                                    outline = PlotTools.GetFrame(dbTemplate);
+                                                    for (int j = 0; j < outline.Count; j++)
+                                                    {
 
-                                                // Unlike the merged flows, there is no try around
-                                                // each frame here. One failing frame abandons the
-                                                // rest of this drawing through the outer catch.
-                                                if (outline[j].MaxPoint.X - outline[j].MinPoint.X > outline[j].MaxPoint.Y - outline[j].MinPoint.Y)
-                                                {
-                                                    if (this.checkBoxHD.Checked == true)
-                                                    {
-                                                        PlotTools.PrintFrame(pe, "DWG to PDF.pc5", "ISO full bleed A1 (841.00 x 594.00 毫米)", outline[j], PlotRotation.Degrees000, file);
-                                                    }
-                                                    else
-                                                    {
-                                                        PlotTools.PrintFrame(pe, "DWG to PDF.pc5", "ISO full bleed A3 (420.00 x 297.00 毫米)", outline[j], PlotRotation.Degrees000, file);
-                                                    }
-                                                }
-                                                else
-                                                {
-                                                    if (this.checkBoxHD.Checked == true)
-                                                    {
-                                                        PlotTools.PrintFrame(pe, "DWG to PDF.pc5", "ISO full bleed A2 (420.00 x 594.00 毫米)", outline[j], PlotRotation.Degrees000, file);
-                                                    }
-                                                    else
-                                                    {
-                                                        PlotTools.PrintFrame(pe, "DWG to PDF.pc5", "ISO full bleed A4 (210.00 x 297.00 毫米)", outline[j], PlotRotation.Degrees000, file);
-                                                    }
-                                                }
-                                                //处理因为打印而生成的PDF文件
-                                                PDF_File file_pdf = new PDF_File();
-                                                file_pdf.FileName = file;
-                                                file_pdf.Outline = StringTools.GetMainName(folder_files[i]);
-                                                pdfList.Add(file_pdf);
+                                                        // A drawing with one frame gives name.pdf. With
+                                                        // several frames, each is plotted to name_j.pdf,
+                                                        // starting at j = 0.
+                                                        string file = pdf_dir + StringTools.GetMainName(folder_files[i]) + ".pdf";
+                                                        if (outline.Count > 1)
+                                                        {
+                                                            file = pdf_dir + StringTools.GetMainName(folder_files[i]) + "_" + j + ".pdf";
+                                                        }
 
+                                                        // Unlike the merged flows, there is no try around
+                                                        // each frame here. One failing frame abandons the
+                                                        // rest of this drawing through the outer catch; the
+                                                        // engine is still ended and the drawing closed.
+                                                        if (outline[j].MaxPoint.X - outline[j].MinPoint.X > outline[j].MaxPoint.Y - outline[j].MinPoint.Y)
+                                                        {
+                                                            if (this.checkBoxHD.Checked == true)
+                                                            {
+                                                                PlotTools.PrintFrame(pe, "DWG to PDF.pc5", "ISO full bleed A1 (841.00 x 594.00 毫米)", outline[j], PlotRotation.Degrees000, file);
+                                                            }
+                                                            else
+                                                            {
+                                                                PlotTools.PrintFrame(pe, "DWG to PDF.pc5", "ISO full bleed A3 (420.00 x 297.00 毫米)", outline[j], PlotRotation.Degrees000, file);
+                                                            }
+                                                        }
+                                                        else
+                                                        {
+                                                            if (this.checkBoxHD.Checked == true)
+                                                            {
+                                                                PlotTools.PrintFrame(pe, "DWG to PDF.pc5", "ISO full bleed A2 (420.00 x 594.00 毫米)", outline[j], PlotRotation.Degrees000, file);
+                                                            }
+                                                            else
+                                                            {
+                                                                PlotTools.PrintFrame(pe, "DWG to PDF.pc5", "ISO full bleed A4 (210.00 x 297.00 毫米)", outline[j], PlotRotation.Degrees000, file);
+                                                            }
+                                                        }
+                                                        //处理因为打印而生成的PDF文件
+                                                        PDF_File file_pdf = new PDF_File();
+                                                        file_pdf.FileName = file;
+                                                        file_pdf.Outline = StringTools.GetMainName(folder_files[i]);
+                                                        pdfList.Add(file_pdf);
+
+                                                    }
+                                                }
+                                                finally
+                                                {
+                                                    pe.EndPlot(null);
+                                                    pe.Destroy();
+                                                }
+                                                acTrans.Commit();
                                             }
-                                            pe.EndPlot(null);
-                                            pe.Destroy();
-                                            acTrans.Commit();
                                         }
                                     }
-                                    string pres_key = StringTools.Chr(27);
-                                    docTemplate.SendStringToExecute(pres_key + pres_key, true, false, false);
-                                    docTemplate.CloseAndDiscard();
-                                    docTemplate.Dispose();
+                                    finally
+                                    {
+                                        string pres_key = StringTools.Chr(27);
+                                        docTemplate.SendStringToExecute(pres_key + pres_key, true, false, false);
+                                        docTemplate.CloseAndDiscard();
+                                        docTemplate.Dispose();
+                                    }
                                 }
                                 catch
                                 {
+                                    ErrFiles.Add(folder_files[i]);
                                 }
                                 // Only drawings with two or more pages are merged. A single-frame
                                 // drawing's PDF is already the final name.pdf and is left as is.
@@ -672,32 +693,35 @@ namespace ZW.NET
                                         // once merged.
                                         string mergeFile = pdf_dir + StringTools.GetMainName(folder_files[i]) + ".pdf";
                                         iTextSharp.text.Document document = new iTextSharp.text.Document();
-                                        PdfWriter writer = PdfWriter.GetInstance(document, new System.IO.FileStream(mergeFile, System.IO.FileMode.Create));
-                                        document.Open();
-                                        PdfContentByte cb = writer.DirectContent;
-                                        PdfOutline root = writer.RootOutline;
-                                        for (int q = 0; q < pdfList.Count; q++)
+                                        using (System.IO.FileStream stream = new System.IO.FileStream(mergeFile, System.IO.FileMode.Create))
                                         {
-                                            System.IO.FileStream fs = new System.IO.FileStream(pdfList[q].FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
-                                            byte[] mData = new byte[fs.Length];
-                                            fs.Read(mData, 0, mData.Length);
-                                            fs.Close();
-                                            PdfReader reader = new PdfReader(mData);
-                                            PdfDictionary pdfDict = reader.GetPageN(1);
-                                            Rectangle pageSize = PdfReader.GetPageSize(pdfDict);
-                                            document.SetPageSize(pageSize);
-                                            document.NewPage();
-                                            PdfImportedPage npage = writer.GetImportedPage(reader, 1);
-                                            cb.AddTemplate(npage, 0, 0);
-                                            mData = new byte[] { };
+                                            PdfWriter writer = PdfWriter.GetInstance(document, stream);
+                                            document.Open();
+                                            PdfContentByte cb = writer.DirectContent;
+                                            PdfOutline root = writer.RootOutline;
+                                            for (int q = 0; q < pdfList.Count; q++)
+                                            {
+                                                System.IO.FileStream fs = new System.IO.FileStream(pdfList[q].FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
+                                                byte[] mData = new byte[fs.Length];
+                                                fs.Read(mData, 0, mData.Length);
+                                                fs.Close();
+                                                PdfReader reader = new PdfReader(mData);
+                                                PdfDictionary pdfDict = reader.GetPageN(1);
+                                                Rectangle pageSize = PdfReader.GetPageSize(pdfDict);
+                                                document.SetPageSize(pageSize);
+                                                document.NewPage();
+                                                PdfImportedPage npage = writer.GetImportedPage(reader, 1);
+                                                cb.AddTemplate(npage, 0, 0);
+                                                mData = new byte[] { };
 
 
-                                            //实现大纲功能
-                                            PdfAction action = PdfAction.GotoLocalPage(q + 1, new PdfDestination(PdfDestination.FIT), writer);
-                                            new PdfOutline(root, action, pdfList[q].Outline);
+                                                //实现大纲功能
+                                                PdfAction action = PdfAction.GotoLocalPage(q + 1, new PdfDestination(PdfDestination.FIT), writer);
+                                                new PdfOutline(root, action, pdfList[q].Outline);
+                                            }
+                                            document.Close();
+                                            document.Dispose();
                                         }
-                                        document.Close();
-                                        document.Dispose();
                                         //删除临时文件
                                         try
                                         {
@@ -717,8 +741,14 @@ namespace ZW.NET
                                     }
                                     catch
                                     {
+                                        ErrFiles.Add(folder_files[i]);
                                     }
                                 }
+                            }
+                            //提示失败的文件
+                            if (ErrFiles.Count > 0)
+                            {
+                                MessageBox.Show("以下文件未能正常打印:\n\n" + string.Join("\n", ErrFiles), this.Text);
                             }
                         }
                         catch (Exception exp)
