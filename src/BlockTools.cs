@@ -46,7 +46,7 @@ namespace ZW.NET {
       Database db = spaceId.Database;
       // Needs an active transaction from the caller, because GetObject here is not wrapped in one.
       BlockTableRecord spaceBtr = spaceId.GetObject(OpenMode.ForWrite) as BlockTableRecord;
-      BlockTableRecord modelSpaceBtr = btrId.GetObject(OpenMode.ForRead) as BlockTableRecord;
+      BlockTableRecord blockBtr = btrId.GetObject(OpenMode.ForRead) as BlockTableRecord;
       BlockReference brf = AddBlockReference(layer, btrId, position, scale, rotateAngle);
 
       // The reference must be appended to its owner before attributes are appended to it, since
@@ -54,8 +54,8 @@ namespace ZW.NET {
       spaceBtr.AppendEntity(brf);
       spaceBtr.DowngradeOpen();
 
-      if (modelSpaceBtr.HasAttributeDefinitions) {
-        foreach (ObjectId attId in modelSpaceBtr) {
+      if (blockBtr.HasAttributeDefinitions) {
+        foreach (ObjectId attId in blockBtr) {
           if (attId.GetObject(OpenMode.ForRead) is AttributeDefinition attDef) {
             AttributeReference attRef = new AttributeReference();
             // Attribute text is placed by the reference's block transform so it follows the
@@ -69,7 +69,7 @@ namespace ZW.NET {
             // tags not in the dictionary keep their default text.
             if (attNameValues.ContainsKey(attDef.Tag.ToUpper())) {
 
-              attRef.TextString = attNameValues[attDef.Tag.ToUpper()].ToString();
+              attRef.TextString = attNameValues[attDef.Tag.ToUpper()];
             }
 
             brf.AttributeCollection.AppendAttribute(attRef);

@@ -17,11 +17,4 @@ namespace ZW.NET
         public int ID = 0;              //序号的数值，标题栏为0，无法连接编码库时为-1
         public double Density = 0;      //密度(重量表中的单位重量)
     }
-
-    /// <summary>
-    /// An item of the 21… (part) codes. CDE declares a list of them; no member is used yet.
-    /// </summary>
-    public class DB21_Item
-    {
-    }
 }

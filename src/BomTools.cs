@@ -104,7 +104,7 @@ namespace ZW.NET
 
             List<DataTools.Material_Item> ListMaterial = DataTools.LoadMaterial(PathTools.GetServer("SHARE", "\\\\192.168.0.7\\") + "sap应用\\自动绘图\\BOM\\Material.dat");
 
-            for (int i = 0; i < (int)bomArray.GetLength(0); i++)
+            for (int i = 0; i < bomArray.GetLength(0); i++)
             {
                 // Fills in only rows that have no code but do have a material. Codes already drawn
                 // are never replaced.
@@ -222,23 +222,23 @@ namespace ZW.NET
                 if (StringTools.Left(bomArray[i, 1], 2) == "11")
                 {
                     bomArray[i, 2] = bomArray[i, 1];
-                    string strBuffer1 = "";
-                    string strBuffer2 = "";
+                    string strName = "";
+                    string strUnit = "";
 
-                    INITools.GetValueOfKey("NAME", bomArray[i, 1], out strBuffer1);
-                    INITools.GetValueOfKey("UNIT", bomArray[i, 1], out strBuffer2);
+                    INITools.GetValueOfKey("NAME", bomArray[i, 1], out strName);
+                    INITools.GetValueOfKey("UNIT", bomArray[i, 1], out strUnit);
 
                     // A code missing from the list is cleared along with its symbol, so it is not
                     // output as a known code.
-                    if (strBuffer1 == "")
+                    if (strName == "")
                     {
                         bomArray[i, 1] = "";
                         bomArray[i, 2] = "";
                     }
                     else
                     {
-                        bomArray[i, 3] = strBuffer1;
-                        bomArray[i, 6] = strBuffer2;
+                        bomArray[i, 3] = strName;
+                        bomArray[i, 6] = strUnit;
                     }
                 }
 
@@ -377,7 +377,7 @@ namespace ZW.NET
             string strRange = "";
             // Data starts on row 2 and spans columns A to K (11 columns). For example, 5 rows give
             // "A2:K6".
-            strRange = "A" + (2).ToString() + ":" + "K" + ((int)bomArray.GetLength(0) + 1).ToString();
+            strRange = "A" + (2).ToString() + ":" + "K" + (bomArray.GetLength(0) + 1).ToString();
 
             objSheet.Range(strRange).Value = outArray;
 

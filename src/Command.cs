@@ -88,7 +88,6 @@ namespace ZW.NET
         {
             string Title = "CREO转DXF修正";
             Document doc = Application.DocumentManager.MdiActiveDocument;
-            Database db = doc.Database;
             using (doc.LockDocument())
             {
                 FolderBrowserDialog FBD = new FolderBrowserDialog();
@@ -137,7 +136,6 @@ namespace ZW.NET
                     // context.
                     Document newdoc = Application.DocumentManager.Open(FilePaths[i], false);
                     Database newdb = newdoc.Database;
-                    Editor newed = newdoc.Editor;
                     bool ok = false;
                     using (newdoc.LockDocument())
                     {
@@ -549,7 +547,6 @@ namespace ZW.NET
         [CommandMethod("CDE")]
         public void CDE_Command()
         {
-            var items = new List<DB21_Item>();
             var bomItems = ZWTools.GetBomItem();
             if (bomItems.Count == 0)
             {
@@ -623,7 +620,6 @@ namespace ZW.NET
         {
             string Title = "CREO转DXF修正";
             Document doc = Application.DocumentManager.MdiActiveDocument;
-            Database db = doc.Database;
             using (doc.LockDocument())
             {
                 FolderBrowserDialog FBD = new FolderBrowserDialog();
@@ -664,7 +660,6 @@ namespace ZW.NET
                 {
                     Document newdoc = Application.DocumentManager.Open(FilePaths[i], false);
                     Database newdb = newdoc.Database;
-                    Editor newed = newdoc.Editor;
                     bool ok = false;
                     using (newdoc.LockDocument())
                     {
@@ -717,7 +712,6 @@ namespace ZW.NET
         {
             string Title = "样条曲线修正";
             Document doc = Application.DocumentManager.MdiActiveDocument;
-            Database db = doc.Database;
             using (doc.LockDocument())
             {
                 FolderBrowserDialog FBD = new FolderBrowserDialog();
@@ -1037,7 +1031,6 @@ namespace ZW.NET
             string TempDir = Path.GetTempPath() + "FTP\\";
             if (!Directory.Exists(TempDir)) Directory.CreateDirectory(TempDir);
             Document doc = Application.DocumentManager.MdiActiveDocument;
-            Database db = doc.Database;
             using (doc.LockDocument())
             {
                 FolderBrowserDialog FBD = new FolderBrowserDialog();
@@ -1102,17 +1095,16 @@ namespace ZW.NET
                         // fails to plot or upload.
                         var newdoc = ZWTools.LoadTemplate(FilePaths[i], true);
                         Database newdb = newdoc.Database;
-                        var newed = newdoc.Editor;
                         try
                         {
                             using (newdoc.LockDocument())
                             {
                                 using (Transaction trans = newdb.TransactionManager.StartTransaction())
                                 {
-                                    var guid = PlotTools.GetSymbol(newdb).Trim().ToUpper();
+                                    var symbol = PlotTools.GetSymbol(newdb).Trim().ToUpper();
                                     // Drawings with an empty symbol are skipped. The symbol decides the
                                     // upload folder.
-                                    if (guid != "")
+                                    if (symbol != "")
                                     {
                                         var frames = PlotTools.GetFrame(newdb);
                                         for (int j = 0; j < frames.Count; j++)
@@ -1127,12 +1119,12 @@ namespace ZW.NET
                                                 // The folder name is the MD5 of the upper-cased symbol, so
                                                 // every drawing with the same symbol shares a folder and
                                                 // reuploads replace earlier images.
-                                                path1 = ftphost + "//img//" + StringTools.GetMD5(guid);
+                                                path1 = ftphost + "//img//" + StringTools.GetMD5(symbol);
                                                 FtpTools.MakeDir(path1, ftpUser,pPassword);
                                                 // Frame numbers are padded to three digits. Example: j = 0
                                                 // gives P001, and j = 11 gives P012. Beyond 999 frames the
                                                 // padding gives nothing.
-                                                path1 = ftphost + "//img//" + StringTools.GetMD5(guid) + "//P" +
+                                                path1 = ftphost + "//img//" + StringTools.GetMD5(symbol) + "//P" +
                                                         StringTools.Left("000", 3 - (j + 1).ToString().Length) + (j + 1) + ".png";
                                                 FtpTools.UploadFile(tempPNG, path1, ftpUser, pPassword);
                                             }
@@ -1188,15 +1180,15 @@ namespace ZW.NET
                     int neikong = 0;
                     var filename = FBD.FileNames[i];
                     db.DxfIn(filename, tempDXF);
-                    var test = (BlockTableRecord) trans.GetObject(db.CurrentSpaceId, OpenMode.ForRead, false);
+                    var space = (BlockTableRecord) trans.GetObject(db.CurrentSpaceId, OpenMode.ForRead, false);
                     var ext = new Extents3d();
-                    ext.AddBlockExtents(test);
+                    ext.AddBlockExtents(space);
                     // bian is the side of a square with the same area as the extents. Example:
                     // extents of 100 × 100 give bian = 100.
                     var bian = Math.Sqrt(Math.Abs((ext.MaxPoint.X - ext.MinPoint.X) * (ext.MaxPoint.Y - ext.MinPoint.Y)));
                     var lines = new List<Line>();
                     var circles = new List<Circle>();
-                    foreach (var id in test)
+                    foreach (var id in space)
                     {
                         Entity ent = (Entity) trans.GetObject(id, OpenMode.ForRead);
                         if (ent.GetType() == typeof(Line))
@@ -1219,8 +1211,8 @@ namespace ZW.NET
 
                         if (ent.GetType() == typeof(Polyline))
                         {
-                            Polyline circle = (Polyline) ent;
-                            length += circle.Length;
+                            Polyline pline = (Polyline) ent;
+                            length += pline.Length;
                         }
                     }
 
@@ -1258,9 +1250,8 @@ namespace ZW.NET
             var workbook = Excel.Workbooks.Add();
             var Worksheet1 = (NetOffice.ExcelApi.Worksheet) workbook.Sheets[1];
             Excel.ScreenUpdating = false;
-            var s = "";
             // Results start in row 2 under the header. For 3 files the range is A2:D4.
-            s = "A2:D" + (values.GetLength(0) + 1);
+            var s = "A2:D" + (values.GetLength(0) + 1);
             Worksheet1.Range(s).Value = values;
             Worksheet1.Cells[1, 1].Value = "文件路径";
             Worksheet1.Cells[1, 2].Value = "文件名";
@@ -1295,8 +1286,7 @@ namespace ZW.NET
         [CommandMethod("PLDY", CommandFlags.Session)]
         public void PLDY_Command()
         {
-            PLDY_Form1 PLDY_F1 = new PLDY_Form1();
-            FormTools.Show(PLDY_F1.GetType(), "PLDY");
+            FormTools.Show(typeof(PLDY_Form1), "PLDY");
         }
 
         //命名视图导出excel
@@ -1333,7 +1323,6 @@ namespace ZW.NET
             Document doc = Application.DocumentManager.MdiActiveDocument; //当前文档
             Database db = doc.Database;
             Editor ed = doc.Editor;
-            ObjectId spaceId = db.CurrentSpaceId;
             using (Transaction trans = db.TransactionManager.StartTransaction())
             {
                 List<Entity> EntityList = new List<Entity>();
@@ -1457,7 +1446,6 @@ namespace ZW.NET
             Document doc = Application.DocumentManager.MdiActiveDocument; //当前文档
             Database db = doc.Database;
             Editor ed = doc.Editor;
-            ObjectId spaceId = db.CurrentSpaceId;
             using (Transaction trans = db.TransactionManager.StartTransaction())
             {
                 List<Entity> EntityList = new List<Entity>();
@@ -1529,22 +1517,17 @@ namespace ZW.NET
                     // are still moved and scaled below.
                     try
                     {
-                        Extents3d aa = new Extents3d();
-                        aa = EntityList[i].GeometricExtents;
-                        xlist.Add(aa.MinPoint.X);
-                        xlist.Add(aa.MaxPoint.X);
-                        ylist.Add(aa.MinPoint.Y);
-                        ylist.Add(aa.MaxPoint.Y);
+                        Extents3d extents = EntityList[i].GeometricExtents;
+                        xlist.Add(extents.MinPoint.X);
+                        xlist.Add(extents.MaxPoint.X);
+                        ylist.Add(extents.MinPoint.Y);
+                        ylist.Add(extents.MaxPoint.Y);
                     }
                     catch
                     {
                     }
                 }
 
-                var xmin = xlist.Min();
-                var xmax = xlist.Max();
-                var ymin = ylist.Min();
-                var ymax = ylist.Max();
                 var width2 = xlist.Max() - xlist.Min();
                 var height2 = ylist.Max() - ylist.Min();
                 var point3 = new Point3d((xlist.Min() + xlist.Max()) / 2, (ylist.Min() + ylist.Max()) / 2, 0);

@@ -118,7 +118,7 @@ namespace ZW.NET
 
             while ((line = reader.ReadLine()) != null)
             {
-                listLine.Add(line.ToString());
+                listLine.Add(line);
             }
 
             reader.Close();
@@ -174,7 +174,7 @@ namespace ZW.NET
 
             while ((line = reader.ReadLine()) != null)
             {
-                listLine.Add(line.ToString());
+                listLine.Add(line);
             }
 
             reader.Close();
@@ -191,18 +191,9 @@ namespace ZW.NET
 
                     for (int j = 1; j < fields.Count(); j++)
                     {
-                        string key = "";
-
                         // Every search key is uppercased, as LinqToIndex uppercases the keys it
                         // looks up.
-                        if (j == 1)
-                        {
-                            key = fields[j].Trim().ToUpper();
-                        }
-                        else
-                        {
-                            key = fields[j].Trim().ToUpper();
-                        }
+                        string key = fields[j].Trim().ToUpper();
 
                         if (key != "")
                         {

@@ -373,7 +373,6 @@ namespace ZW.NET
         /// </summary>
         public static ObjectId AngleSteel(double a, double b, double t, double r)
         {
-            ObjectId id = ObjectId.Null;
             Database db = HostApplicationServices.WorkingDatabase;
             List<Entity> ents = new List<Entity>();
             Point3d pt1 = new Point3d();
@@ -446,7 +445,7 @@ namespace ZW.NET
             // bottom edge.
             pt1 = new Point3d(d + (b - d) / 2, -h / 2 + r, 0);
             pt2 = new Point3d(pt1.X + 10, pt1.Y, 0).RotateBy(-angle, Vector3d.ZAxis, pt1);
-            Line tanLine5 = new Line(pt1, pt2);
+            Line slopeLine = new Line(pt1, pt2);
 
             pt1 = new Point3d(b, -h / 2, 0);
             pt2 = new Point3d(b, h / 2, 0);
@@ -454,20 +453,20 @@ namespace ZW.NET
 
             // Taking [0] throws when the lines miss each other; ExtendArgument lets the short slope
             // line be extended to meet the full-height web and flange-tip lines.
-            Point3d pointA = IntersectWith(outSideOfChannel, tanLine5, Intersect.ExtendArgument)[0];
-            Arc arc5 = AddFillet("0", pointA, Math.PI, 4.71238898038469 - angle, r);
-            ents2.Add(arc5);
-            Point3d pointA2 = IntersectWith(LineBOutside, tanLine5, Intersect.ExtendArgument)[0];
+            Point3d pointA = IntersectWith(outSideOfChannel, slopeLine, Intersect.ExtendArgument)[0];
+            Arc rootFillet = AddFillet("0", pointA, Math.PI, 4.71238898038469 - angle, r);
+            ents2.Add(rootFillet);
+            Point3d pointA2 = IntersectWith(LineBOutside, slopeLine, Intersect.ExtendArgument)[0];
             // The flange-tip fillet uses half the root radius.
-            Arc arc5_2 = AddFillet("0", pointA2, 0, Math.PI / 2 - angle, r / 2);
-            ents2.Add(arc5_2);
-            pt1 = arc5.StartPoint;
+            Arc tipFillet = AddFillet("0", pointA2, 0, Math.PI / 2 - angle, r / 2);
+            ents2.Add(tipFillet);
+            pt1 = rootFillet.StartPoint;
             pt2 = new Point3d(pt1.X, -pt1.Y, 0);
             LineTools.AddLine(ents, "0", pt1, pt2);
-            pt1 = arc5.EndPoint;
-            pt2 = arc5_2.EndPoint;
+            pt1 = rootFillet.EndPoint;
+            pt2 = tipFillet.EndPoint;
             ents2.Add(LineTools.AddLine("0", pt1, pt2));
-            pt1 = arc5_2.StartPoint;
+            pt1 = tipFillet.StartPoint;
             pt2 = new Point3d(b, -h / 2, 0);
             ents2.Add(LineTools.AddLine("0", pt1, pt2));
             // Each half-section entity is added together with its mirror clone; lines already in

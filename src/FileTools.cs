@@ -160,7 +160,7 @@ namespace ZW.NET
                 string line;
                 while ((line = sr.ReadLine()) != null)
                 {
-                    lines.Add(line.ToString());
+                    lines.Add(line);
                 }
                 sr.Close();
                 sr.Dispose();

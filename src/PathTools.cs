@@ -64,7 +64,7 @@ namespace ZW.NET
         /// <returns>应用名</returns>
         public static string GetAppName()
         {
-            // Module name includes the extension, e.g. "ConvertorNet.dll", not a full path.
+            // Module name includes the extension, e.g. "ZW.NET.dll", not a full path.
             return Assembly.GetExecutingAssembly().GetModules()[0].Name;
         }
     }

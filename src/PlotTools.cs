@@ -109,7 +109,6 @@ namespace ZW.NET
         /// <returns></returns>
         public static List<Extents2d> GetFrame(this Database db, SelectionSet ss)
         {
-            List<Extents2d> exts = new List<Extents2d>();
             ObjectIdCollection idCollection = new ObjectIdCollection();
             for (int i = 0; i < ss.Count; i++)
             {
@@ -250,8 +249,8 @@ namespace ZW.NET
                     List<Entity_Item> newEntities = new List<Entity_Item>();
                     for (int k = 0; k < entities.Count; k++)
                     {
-                        BlockReference brwultra = entities[k].Entity as BlockReference;
-                        foreach (ObjectId id in trans.GetObject(brwultra.BlockTableRecord, OpenMode.ForRead) as BlockTableRecord)
+                        BlockReference blockRef = entities[k].Entity as BlockReference;
+                        foreach (ObjectId id in trans.GetObject(blockRef.BlockTableRecord, OpenMode.ForRead) as BlockTableRecord)
                         {
                             Entity e = trans.GetObject(id, OpenMode.ForRead) as Entity;
                             if (e.GetType() == typeof(BlockReference))
@@ -261,7 +260,7 @@ namespace ZW.NET
                                 // The parent's accumulated transform is applied before this
                                 // block's own transform, so geometry nested at any depth ends up
                                 // in the coordinates of the space being searched.
-                                item.Matrix3d = entities[k].Matrix3d * brwultra.BlockTransform;
+                                item.Matrix3d = entities[k].Matrix3d * blockRef.BlockTransform;
                                 newEntities.Add(item);
                             }
                             if (e.GetType() == typeof(Line))
@@ -269,8 +268,8 @@ namespace ZW.NET
                                 Line line = e as Line;
                                 Point3d startPoint = line.StartPoint;
                                 Point3d endPoint = line.EndPoint;
-                                startPoint = startPoint.TransformBy(entities[k].Matrix3d * brwultra.BlockTransform);
-                                endPoint = endPoint.TransformBy(entities[k].Matrix3d * brwultra.BlockTransform);
+                                startPoint = startPoint.TransformBy(entities[k].Matrix3d * blockRef.BlockTransform);
+                                endPoint = endPoint.TransformBy(entities[k].Matrix3d * blockRef.BlockTransform);
                                 if (MathTools.IsHorizontal(startPoint.X, startPoint.Y, endPoint.X, endPoint.Y, 0.01))
                                 {
                                     Line_Item line_item;
@@ -311,8 +310,8 @@ namespace ZW.NET
                                 {
                                     Point3d startPoint = vertices[i];
                                     Point3d endPoint = vertices[i + 1];
-                                    startPoint = startPoint.TransformBy(entities[k].Matrix3d * brwultra.BlockTransform);
-                                    endPoint = endPoint.TransformBy(entities[k].Matrix3d * brwultra.BlockTransform);
+                                    startPoint = startPoint.TransformBy(entities[k].Matrix3d * blockRef.BlockTransform);
+                                    endPoint = endPoint.TransformBy(entities[k].Matrix3d * blockRef.BlockTransform);
                                     if (MathTools.IsHorizontal(startPoint.X, startPoint.Y, endPoint.X, endPoint.Y, 0.01))
                                     {
                                         Line_Item line_item;
@@ -645,14 +644,12 @@ namespace ZW.NET
                         if (br.Name.ToUpper() == "ZwmFrameMain_编码标题栏".ToUpper()
                             || br.Name.ToUpper() == "PC_TITLE_BLOCK".ToUpper())
                         {
-                            string log = "";
-                            foreach (ObjectId id_artifact in br.AttributeCollection)
+                            foreach (ObjectId attId in br.AttributeCollection)
                             {
-                                AttributeReference artifact = id_artifact.GetObject(OpenMode.ForRead) as AttributeReference;
-                                log = log + artifact.Tag + "\t" + artifact.TextString + "\n";
-                                if (artifact.Tag == "图样代号")
+                                AttributeReference att = attId.GetObject(OpenMode.ForRead) as AttributeReference;
+                                if (att.Tag == "图样代号")
                                 {
-                                    symbol = artifact.TextString.Trim();
+                                    symbol = att.TextString.Trim();
                                     // An early return leaves the transaction uncommitted. Since
                                     // the transaction only reads, disposing it makes no
                                     // difference.

@@ -429,7 +429,6 @@ namespace ZW.NET
 					}
 				}
 
-				string t = "";
 				List<BomItem> boms_B = new List<BomItem>();  //板材
 				List<BomItem> boms_X = new List<BomItem>();  //型材
 				for (int i=0;i<newitems.Count;i++)
@@ -444,7 +443,6 @@ namespace ZW.NET
 						if (ps[0].Type == "板材")
 						{
 							boms_B.Add(item);
-							t = t + item.Symbol + "\t" + item.Name + "\n";
 						}
 						else
 						{
@@ -485,7 +483,7 @@ namespace ZW.NET
 		/// </summary>
 		private double GetPlateWeight(string plateName, double density)  //根据钢板名称和密度获取钢板重量
 		{
-			double wj = 0;
+			double zl = 0;
 			plateName = plateName.Replace("*", "X").Replace("×", "X").ToUpper();
 			List<int> Xs = new List<int>();  //长宽厚 结果
 			for (int i=0;i<plateName.Length;i++)
@@ -522,12 +520,12 @@ namespace ZW.NET
 						cd = cd + StringTools.ToDouble(plateName.Substring(Xs[0], Xs[1] - Xs[0] - 1));
 						if (cd > 0)
 						{
-							wj = System.Math.Round(hd * kd * cd * density / 1000000, 2);
+							zl = System.Math.Round(hd * kd * cd * density / 1000000, 2);
 						}						
 					}
 				}
 			}
-			return wj;
+			return zl;
 		}
 		/// <summary>
 		/// The length is the text after the last "-", and density is per metre. For example,
@@ -535,7 +533,7 @@ namespace ZW.NET
 		/// </summary>
 		private double GetProfileWeight(string profileName, double density) //根据型号和密度获取型钢重量
 		{
-			double wj = 0;
+			double zl = 0;
 			int gg0 = 0;
 			for (int i=0;i<profileName.Length;i++)
 			{
@@ -546,9 +544,9 @@ namespace ZW.NET
 			}
 			if (gg0 >0)
 			{
-				wj = System.Math.Round(StringTools.ToDouble(StringTools.Right(profileName, profileName.Length - gg0))*density/1000,2);
+				zl = System.Math.Round(StringTools.ToDouble(StringTools.Right(profileName, profileName.Length - gg0))*density/1000,2);
 			}
-			return wj;
+			return zl;
 		}
 
 		protected override void Dispose(bool disposing)

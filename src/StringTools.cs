@@ -29,16 +29,16 @@ namespace ZW.NET
         /// <summary>
         /// 计算字符串MD5值
         /// </summary>
-        /// <param name="str1"></param>
+        /// <param name="str"></param>
         /// <returns></returns>
-        public static string GetMD5(this string str1)
+        public static string GetMD5(this string str)
         {
             //实例化一个md5对像  
             StringBuilder strBuilder = new StringBuilder();
             using (MD5 md5 = MD5.Create())
             {
                 // 加密后是一个字节类型的数组，这里要注意编码UTF8/Unicode等的选择  
-                byte[] result = md5.ComputeHash(Encoding.Default.GetBytes(str1));
+                byte[] result = md5.ComputeHash(Encoding.Default.GetBytes(str));
                 foreach (byte b in result)
                 {
                     strBuilder.Append(b.ToString("x2"));
@@ -263,9 +263,8 @@ namespace ZW.NET
         {
             int i = new Random(Guid.NewGuid().GetHashCode()).Next(0, 2000000000);
 
-            string str2 = "";
-            str2 = Convert.ToString(i, 0x10).ToUpper();
-            return ("A$C" + "00000000".Substring(0, 8 - str2.Length) + str2);
+            string hex = Convert.ToString(i, 16).ToUpper();
+            return ("A$C" + "00000000".Substring(0, 8 - hex.Length) + hex);
 
         }
 
