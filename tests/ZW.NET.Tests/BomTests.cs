@@ -10,7 +10,7 @@ using ZwSoft.ZwCAD.Geometry;
 
 namespace ZW.NET.Tests
 {
-    // The parts-list jobs: BOM (job 3), CDE (job 4) and the SWE weight panel (job 13).
+    // The parts-list commands: BOM, CDE and the SWE weight panel.
     public class BomTests
     {
         /// <summary>A drawing with the title block ZW-100 "支架" (50 kg), made the active one.</summary>
@@ -49,7 +49,7 @@ namespace ZW.NET.Tests
             }
         }
 
-        // Job 3: the uncoded plates get 1100000001 from Material.dat ("#T" prefix and "钢板") and
+        // BOM: the uncoded plates get 1100000001 from Material.dat ("#T" prefix and "钢板") and
         // merge with their weights added (KG: count blanked); the flanges merge with their counts
         // added (PC: weight blanked); the angle's metres become its count (35.6 kg / 3.56); names
         // and units come from SAP11.ini; rows are taken in 序号 order.
@@ -73,7 +73,7 @@ namespace ZW.NET.Tests
             }, sheet);
         }
 
-        // Job 3 rules: only 10-character codes merge; "直发" wins over "清点"; a "…#" name pattern
+        // BOM rules: only 10-character codes merge; "直发" wins over "清点"; a "…#" name pattern
         // matches the end of the name only; 花纹 plate in Q235B is looked up as 花纹钢板.
         [Fact]
         public void BomRemarkFlagsShortCodesAndNamePatterns()
@@ -94,7 +94,7 @@ namespace ZW.NET.Tests
             }, RunBom().Skip(2));
         }
 
-        // Job 3: without a title block there is no BOM, only the message.
+        // BOM: without a title block there is no BOM, only the message.
         [Fact]
         public void BomWithoutTitleBlockSaysSo()
         {
@@ -108,12 +108,12 @@ namespace ZW.NET.Tests
         {
             for (int i = 0; ; i++)
             {
-                try { return CodeServerStub.CodeServer.Start(Cad.Dir + "codes.tsv", 8091); }
+                try { return CodeServerStub.CodeServer.Start(Cad.Dir + "codes.tsv", CodeServerStub.CodeServer.DefaultPort); }
                 catch (SocketException) when (i < 150) { System.Threading.Thread.Sleep(200); }
             }
         }
 
-        // Job 4: against the code server, the rows with another description (2), an invalid
+        // CDE: against the code server, the rows with another description (2), an invalid
         // code (3) and an unknown code (4) are listed; the matching and uncoded rows are not.
         // With the server stopped, the message says the database cannot be reached.
         [Fact]
@@ -139,7 +139,7 @@ namespace ZW.NET.Tests
             Assert.Equal(new[] { "无法连接编码表数据库" }, Messages("CDE"));
         }
 
-        // Job 4: the parts-list checks stop CDE before the server is asked.
+        // CDE: the parts-list checks stop CDE before the server is asked.
         [Fact]
         public void CdeChecksSequenceNumbersAndSymbols()
         {
@@ -165,7 +165,7 @@ namespace ZW.NET.Tests
             return (SWE_Form1)FormTools.forms.Single(f => (string)f.Tag == "SWE");
         }
 
-        // Job 13: plate 10×1000×500 → 39.25 kg; the 型材 tab lists the types of Weight.dat (not
+        // SWE: plate 10×1000×500 → 39.25 kg; the 型材 tab lists the types of Weight.dat (not
         // 板材) and [12.6 × 2000 mm → 24.64 kg; tube Ø100/Ø80 × 1000 → 22.2 kg, the label switches
         // the bore to a wall of 10 (same weight), and a wall of 5 gives 11.71 kg.
         [Fact]
@@ -212,7 +212,7 @@ namespace ZW.NET.Tests
             Assert.Equal("90", Cad.Field<TextBox>(form, "textBoxGZ_NJ").Text);
         }
 
-        // Job 13: the plate button writes the plate weight into the picked row; the 自动 tab fills
+        // SWE: the plate button writes the plate weight into the picked row; the 自动 tab fills
         // the plate (39.25) and angle (2.5 m × 3.56 = 8.9) rows from Material.dat and Weight.dat and
         // leaves the row coded 11… (an assembly) alone.
         [Fact]

@@ -13,7 +13,7 @@ namespace ZW.NET.Tests
     // The commands that edit the current drawing.
     public class DrawingCommandTests
     {
-        // Job 2: the selected objects become a block with the picked base point, inserted there,
+        // BLK: the selected objects become a block with the picked base point, inserted there,
         // so the geometry stays where it was.
         [Fact]
         public void BlkMakesBlockInPlace()
@@ -34,7 +34,7 @@ namespace ZW.NET.Tests
             Assert.Equal(new Point3d(30, 19, 0), br.GeometricExtents.MaxPoint);
         }
 
-        // Job 15: dimension texts are rewritten with their measured values; "<>" keeps the text
+        // XGCC: dimension texts are rewritten with their measured values; "<>" keeps the text
         // around it, diameters get %%C and radii R.
         [Fact]
         public void XgccWritesMeasuredValues()
@@ -53,7 +53,7 @@ namespace ZW.NET.Tests
             Assert.Equal("R12.35", radius.DimensionText);
         }
 
-        // Job 16: the selection is moved and scaled into the picked window, centred, with 5% margin
+        // YDSF: the selection is moved and scaled into the picked window, centred, with 5% margin
         // on the tighter side.
         [Fact]
         public void YdsfFitsSelectionIntoWindow()
@@ -67,7 +67,7 @@ namespace ZW.NET.Tests
             Assert.True(line.EndPoint.DistanceTo(new Point3d(195, 73.75, 0)) < 1e-9);
         }
 
-        // Job 14: layers are standardised by linetype, then colour, unused layers purged; inside
+        // STL: layers are standardised by linetype, then colour, unused layers purged; inside
         // the block editor the command refuses.
         [Fact]
         public void StlStandardisesLayers()
@@ -104,7 +104,7 @@ namespace ZW.NET.Tests
             Assert.NotEqual(ObjectId.Null, LayerTools.GetLayer(db, "DIM"));
         }
 
-        // Job 11: the panel builds the bolt assembly and inserts it at the picked point; with no
+        // LSZ: the panel builds the bolt assembly and inserts it at the picked point; with no
         // standard length for the distance it says so.
         [Fact]
         public void LszInsertsBoltAssembly()

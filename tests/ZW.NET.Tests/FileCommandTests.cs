@@ -30,7 +30,7 @@ namespace ZW.NET.Tests
             return Cad.Entities(db);
         }
 
-        // Job 5: the outer contour of a plate gets R3 fillets at its sharp corners; the file is
+        // BDX: the outer contour of a plate gets R3 fillets at its sharp corners; the file is
         // saved back as R12.
         [Fact]
         public void BdxFilletsOuterContour()
@@ -65,7 +65,7 @@ namespace ZW.NET.Tests
             Assert.Single(ents.OfType<Circle>());
         }
     
-        // Job 6: CENTER lines go to layer 0, CONTINUOUS, colour 1; a file without them is left
+        // CRE: CENTER lines go to layer 0, CONTINUOUS, colour 1; a file without them is left
         // as it was.
         [Fact]
         public void CreFixesCenterLines()
@@ -75,7 +75,7 @@ namespace ZW.NET.Tests
             Line outline = new Line(new Point3d(0, 10, 0), new Point3d(50, 10, 0)) { Layer = "AXIS", ColorIndex = 5 };
             SaveDrawing(dir + "a.dxf", center, outline);
             string plain = File.ReadAllText(SaveDrawing(dir + "b.dxf", (Line)outline.Clone()));
-            using (Dialogs d = new Dialogs(dir, DialogResult.Yes))
+            using (new Dialogs(dir, DialogResult.Yes))
                 Cad.Run("CRE");
             List<Line> lines = ReadDrawing(dir + "a.dxf").OfType<Line>().OrderBy(l => l.StartPoint.Y).ToList();
             Assert.Equal(new[] { "0", "CONTINUOUS", "1" }, new[] { lines[0].Layer, lines[0].Linetype, lines[0].ColorIndex.ToString() });
@@ -84,7 +84,7 @@ namespace ZW.NET.Tests
             Assert.Equal(plain, File.ReadAllText(dir + "b.dxf"));
         }
 
-        // Job 7 (the palette's 样条曲线修正): a spline becomes a polyline through its points on the
+        // DXF (the palette's 样条曲线修正): a spline becomes a polyline through its points on the
         // same layer, from its start to its end; a file without splines is left as it was.
         [Fact]
         public void DxfReplacesSplines()
@@ -95,7 +95,7 @@ namespace ZW.NET.Tests
             Line line = new Line(new Point3d(0, -5, 0), new Point3d(40, -5, 0));
             SaveDrawing(dir + "a.dxf", spline, line);
             string plain = File.ReadAllText(SaveDrawing(dir + "b.dxf", (Line)line.Clone()));
-            using (Dialogs d = new Dialogs(dir, DialogResult.Yes))
+            using (new Dialogs(dir, DialogResult.Yes))
                 Cad.Run("DXF");
             List<Entity> ents = ReadDrawing(dir + "a.dxf");
             Assert.Empty(ents.OfType<Spline>());
@@ -111,7 +111,7 @@ namespace ZW.NET.Tests
             Assert.Equal(plain, File.ReadAllText(dir + "b.dxf"));
         }
 
-        // Job 10: contour length and inner holes per file, in an Excel sheet. Overlapping lines
+        // LJLK: contour length and inner holes per file, in an Excel sheet. Overlapping lines
         // and duplicate circles count once; a circle as wide as the part is not a hole.
         [Fact]
         public void LjlkListsLengthsAndHoles()
@@ -128,7 +128,7 @@ namespace ZW.NET.Tests
                 new Circle(new Point3d(80, 25, 0), Vector3d.ZAxis, 5));
             SaveDrawing(dir + "disc.dxf", new Circle(new Point3d(0, 0, 0), Vector3d.ZAxis, 50));
             string[] rows;
-            using (Dialogs d = new Dialogs((object)new[] { dir + "plate.dxf", dir + "disc.dxf" }))
+            using (new Dialogs((object)new[] { dir + "plate.dxf", dir + "disc.dxf" }))
                 rows = Cad.Sheet(() => Cad.Run("LJLK"));
             Assert.Equal("文件路径\t文件名\t轮廓长度\t内孔数量", rows[0]);
             Assert.Equal(dir + "\tplate.dxf\t362.83\t2", rows[1]);

@@ -13,7 +13,7 @@ using ZwSoft.ZwCAD.Geometry;
 
 namespace ZW.NET.Tests
 {
-    // Job 17: the helper library as the commands and panels call it, and the rules the jobs rest
+    // The helper library as the commands and panels call it, and the rules the commands rest
     // on (the contour fillets of DYJ and BDX, the merging of lines and circles).
     public class LibraryTests
     {

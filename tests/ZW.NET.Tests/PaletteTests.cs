@@ -9,7 +9,7 @@ namespace ZW.NET.Tests
 {
     public class PaletteTests
     {
-        // Job 1: loading opens the palette; a group opens on its header and a command label runs
+        // Loading opens the palette; a group opens on its header and a command label runs
         // the command (STL here); DIMASSOC is put back to 1 after a command; XSCD shows the
         // palette again after it was closed; unloading saves the panels' positions.
         [Fact]

@@ -22,8 +22,8 @@ using Application = ZwSoft.ZwCAD.ApplicationServices.Application;
 
 namespace ZW.NET.Tests
 {
-    // Job 12 (PLDY: frames to PDF), job 9 (FTP: frames to PNG on the FTP server) and the frame
-    // finding they rest on.
+    // PLDY (frames to PDF), FTP (frames to PNG on the FTP server) and the frame finding they rest
+    // on.
     public class PlotTests
     {
         // Page sizes in points (rounded) and the number of line segments drawn on the page.
@@ -93,7 +93,7 @@ namespace ZW.NET.Tests
             }
         }
 
-        // Job 12, 选择图框: the frames of a selection (a landscape one of lines, a portrait closed
+        // PLDY, 选择图框: the frames of a selection (a landscape one of lines, a portrait closed
         // polyline) become the pages of one PDF, left to right, A3 landscape and A4 portrait, each
         // page holding its own frame only; with 高清打印 the sheets are A1 and A2.
         [Fact]
@@ -116,7 +116,7 @@ namespace ZW.NET.Tests
             Assert.Equal(new[] { A1L + ":5", A2P + ":4" }, Pages(pdf));
         }
 
-        // Job 12, 选择文档: every frame of every DWG of a folder in one PDF, with a bookmark named
+        // PLDY, 选择文档: every frame of every DWG of a folder in one PDF, with a bookmark named
         // after the drawing's file name pointing at its page.
         [Fact]
         public void PldyPrintsFolderToOnePdfWithBookmarks()
@@ -137,7 +137,7 @@ namespace ZW.NET.Tests
             Assert.Equal(new Dictionary<string, string> { { "alpha", A3L + ":4" }, { "beta", A4P + ":4" } }, marks);
         }
 
-        // Job 12, 批量转换: one PDF per drawing in a new subfolder named by the time; a drawing with
+        // PLDY, 批量转换: one PDF per drawing in a new subfolder named by the time; a drawing with
         // two frames gives one merged PDF of two pages (the page files are removed). A drawing
         // whose frame fails to plot (here its page file's name is one byte too long) is closed
         // and leaves no plot running, so the next batch runs.
@@ -163,7 +163,7 @@ namespace ZW.NET.Tests
             Assert.Equal(new[] { A3L + ":4", A4P + ":4" }, Pages(sub + "/two.pdf"));
         }
 
-        // Job 12, 高清打印 remembered: a button press writes the box to ZW.NET.ini [PLDY] HD (also
+        // PLDY, 高清打印 remembered: a button press writes the box to ZW.NET.ini [PLDY] HD (also
         // when the run is cancelled at the folder dialog), and a panel opened later (as after
         // restarting the host) starts with it.
         [Fact]
@@ -194,7 +194,7 @@ namespace ZW.NET.Tests
             }
         }
 
-        // Job 9: a drawing with a title block (图样代号 " ab-12 ") and two frames; each frame is
+        // FTP: a drawing with a title block (图样代号 " ab-12 ") and two frames; each frame is
         // plotted to an A1 PNG and uploaded as P001.png, P002.png into img/<MD5 of "AB-12">.
         // FTP runs only for the users it lists; the tests are started as one (USER=user0001, README).
         [Fact]
