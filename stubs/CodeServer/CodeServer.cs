@@ -140,10 +140,10 @@ namespace CodeServerStub
                 reply.Add("#");
 
                 // "#" 之后每个字符串是一个编码，查不到的编码不回行
-                bool items = false;
+                bool inCodeList = false;
                 for (int i = 0; i < request.Count; i++)
                 {
-                    if (items)
+                    if (inCodeList)
                     {
                         CodeRow row;
                         if (codes.TryGetValue(request[i].Trim(), out row))
@@ -153,7 +153,7 @@ namespace CodeServerStub
                     }
                     if (request[i] == "#")
                     {
-                        items = true;
+                        inCodeList = true;
                     }
                 }
             }

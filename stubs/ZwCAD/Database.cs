@@ -191,8 +191,8 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         public const string PaperSpace = "*Paper_Space";
         internal readonly List<Entity> entities = new List<Entity>();
         public Point3d Origin { get; set; }
-        public bool IsLayout => Name.StartsWith("*Model_Space", StringComparison.OrdinalIgnoreCase)
-            || Name.StartsWith("*Paper_Space", StringComparison.OrdinalIgnoreCase);
+        public bool IsLayout => Name.StartsWith(ModelSpace, StringComparison.OrdinalIgnoreCase)
+            || Name.StartsWith(PaperSpace, StringComparison.OrdinalIgnoreCase);
         public bool HasAttributeDefinitions => entities.Any(e => e is AttributeDefinition && !e.IsErased);
 
         public ObjectId AppendEntity(Entity ent)
@@ -270,7 +270,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
             linetypeTable.Register(this);
             foreach (string name in new[] { "ByBlock", "ByLayer", "Continuous" })
                 linetypeTable.Add(new LinetypeTableRecord { Name = name, AsciiDescription = name == "Continuous" ? "Solid line" : "" });
-            LayerTableRecord zero = new LayerTableRecord { Name = "0", LinetypeObjectId = linetypeTable["Continuous"] };
+            LayerTableRecord zero = new LayerTableRecord { Name = "0", LinetypeObjectId = ContinuousLinetype };
             layerTable.Add(zero);
             Clayer = zero.ObjectId;
             blockTable.Add(new BlockTableRecord { Name = BlockTableRecord.ModelSpace });

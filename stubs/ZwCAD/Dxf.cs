@@ -788,7 +788,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
             Section("BLOCKS");
             foreach (BlockTableRecord b in r12 ? Definitions : records)
             {
-                bool paper = b.Name.StartsWith("*Paper_Space", StringComparison.OrdinalIgnoreCase);
+                bool paper = b.Name.StartsWith(BlockTableRecord.PaperSpace, StringComparison.OrdinalIgnoreCase);
                 string owner = Handle(b);
                 W(0, "BLOCK");
                 if (!r12)
